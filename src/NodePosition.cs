@@ -1,0 +1,8 @@
+public enum NodePosition
+{
+    /// <summary>
+    /// Positions of a node, left to right.
+    /// </summary>
+    LEFT, MIDDLE, RIGHT
+
+}
