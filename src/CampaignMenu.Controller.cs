@@ -241,7 +241,7 @@ public class CampaignMenu : Menu
             // visits.
             if (!PersistenceManager.Instance.IsAchievementUnlocked(0))
             {
-                PersistenceManager.Instance.CheckAchievementsForGame(AchievementType.CompletedCampaign);
+                PersistenceManager.Instance.CheckAchievementsForGame(AchievementType.CompletedCampaign, 0);
                 // Marking 130 complete before the click makes that node available when its button
                 // is invoked.
                 PersistenceManager.Instance.AddCompletedLevel(130);
@@ -427,9 +427,9 @@ public class CampaignMenu : Menu
 
         // The node center sits half a node below its row top, for example -810 - 50 = -860 on
         // layer 3.
-        Vector3 nodePosition = new Vector3(nodePositionX, startY - NodeHeight / 2, 0f);
+        Vector3 nodePositionInScrollRect = new Vector3(nodePositionX, startY - NodeHeight / 2, 0f);
 
-        return nodePosition;
+        return nodePositionInScrollRect;
     }
 
     private Dictionary<int, List<CampaignNodeHelper>> CreateCampaignNodeHelper()

@@ -122,8 +122,8 @@ public partial class CheatSheetManager : Menu
 
         // Decides which menu the main menu reopens after the game, by comparing the previous
         // menu's type name as a string, so renaming DifficultySelectMenu changes the result.
-        GameManager.Instance.MenuToOpenInMainMenu = GetPreviousMenu().GetType().ToString() == "DifficultySelectMenu" ? MenuType.DifficultySelect : MenuType.Main;
-        this.transManager.TransitionToNewScene(threeD + "Game" + GameManager.Instance.RunDataToLoad.GameModeNumber, fade: true);
+        GameManager.Instance.MenuToOpenInMainMenu = GetPreviousMenu().GetType().ToString() == "DifficultySelectMenu" ? MenuType.DifficultySelectView : MenuType.MainView;
+        this.transManager.TransitionToNewScene(threeD + "Game" + GameManager.Instance.RunDataToLoad.GameModeNumber, useMinimumTime: true);
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Dart task stage: a board split into pieces and rings, with one goal point per task. Generates a
-/// single Dexterity adaptivity item.
+/// single adaptivity item for DISTANCE (the dart game's ability) or Dexterity.
 /// </summary>
 [Serializable]
 public class Dartboard2D : IAdaptivityStage
@@ -151,6 +151,7 @@ public class Dartboard2D : IAdaptivityStage
     {
         switch (a)
         {
+            case AbilityType.DISTANCE:
             case AbilityType.Dexterity:
                 // Items are generated once per ability; later calls return the existing list.
                 if (!wereItemsGenerated[a])
@@ -189,6 +190,13 @@ public class Dartboard2D : IAdaptivityStage
                 return items;
             default: throw new ArgumentException("No Item initialized for " + a);
         }
+    }
+
+    /// <summary>
+    /// The item's parameters follow from the stage's fixed values, so there is nothing to recalculate.
+    /// </summary>
+    public void UpdateItemParameter(AbilityType a)
+    {
     }
 
     private string CreateTaskId()

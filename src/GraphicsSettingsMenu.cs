@@ -63,7 +63,7 @@ public class GraphicsSettingsMenu : Menu
     public void ResetToDefault()
     {
         GameObject popupCanvas = CreateBaseCanvas();
-        CreateTwoOptionsPopup(popupCanvas, LanguageHelper.GetText("displayResetPopup_Title"));
+        CreateTwoOptionsPopup(popupCanvas, LanguageHelper.GetText("displayResetPopup_Title"), "");
         ShowConfirmationDialog(popupCanvas, () =>
         {
             InternalResetToDefault();

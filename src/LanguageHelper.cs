@@ -45,7 +45,7 @@ public static class LanguageHelper
     /// Replaces {0}, {1} and so on with items from replaces by position. Placeholders without a
     /// matching item stay in the text.
     /// </summary>
-    public static string GetText(string key, string[] replaces)
+    public static string GetText(string key, params string[] replaces)
     {
         string text = GetText(key);
         for (int i = 0; i < replaces.Length; i++) 

@@ -123,7 +123,7 @@ public class Menu : MonoBehaviour
         }
         // Polls once per frame until the dialog sets a result. Any result other than YES or NO
         // runs no callback.
-        while (dialog.Result == PopupResult.NULL)
+        while (dialog.Result == PopupResult.NONE)
             yield return null;
 
         if (dialog.Result == PopupResult.NO)

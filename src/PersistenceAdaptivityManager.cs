@@ -333,8 +333,8 @@ public class PersistenceAdaptivityManager : MonoBehaviour
         }
 
         
-        // The window count is taken from the largest enum value.
-        int numberOfAbilityTypes = (int) Enum.GetValues(typeof(AbilityType)).Cast<AbilityType>().Max();
+        // One window per value from 0 to the largest enum value.
+        int numberOfAbilityTypes = (int) Enum.GetValues(typeof(AbilityType)).Cast<AbilityType>().Max() + 1;
         
         ItemWindows = new ItemWindow[numberOfAbilityTypes];
 

@@ -128,6 +128,13 @@ public class PinataStage : IAdaptivityStage
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The item's parameters follow from the stage's fixed values, so there is nothing to recalculate.
+    /// </summary>
+    public void UpdateItemParameter(AbilityType a)
+    {
+    }
+
     public int PoolIdx
     {
         get => poolIdx;

@@ -66,17 +66,17 @@ public class SharpDataManager : PDManager
     /// <summary>
     /// Stores the relative position of the player or the target, which is used to calculate the deltas for the sonification
     /// </summary>
-    public override void SendPosition(PDManager.Address address, Vector3 position, Vector3 referenceSize, AxisType axisType)
+    public override void SendPosition(Address address, Vector3 position, Vector3 referenceSize, AxisType axisType)
     {
         // Throws if the position is outside the reference, and stores fractions from 0 to 1, so
         // computed deltas stay between -1 and 1.
         Vector3 sizePercent = PositionCalc.GetPositionFromVector(position, referenceSize, axisType);
 
-        if (address == PDManager.Address.Player)
+        if (address == Address.Player)
         {
             playerPosition = sizePercent;
         }
-        else if (address == PDManager.Address.Target)
+        else if (address == Address.Target)
         {
             targetPosition = sizePercent;
         }

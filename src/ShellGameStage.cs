@@ -140,6 +140,13 @@ internal class ShellGameStage : IAdaptivityStage
             case AbilityType.SelectXZ:
             case AbilityType.SelectYZ:
             case AbilityType.SelectXYZ:
+            case AbilityType.GameShell:
+            case AbilityType.GameShellX:
+            case AbilityType.GameShellY:
+            case AbilityType.GameShellZ:
+            case AbilityType.GameShellXY:
+            case AbilityType.GameShellXZ:
+            case AbilityType.GameShellZY:
                 // All listed abilities share one item. After the first call the same list is
                 // returned.
                 if (this.abilitiesReady.HasFlag(Abilities.general))
@@ -176,6 +183,13 @@ internal class ShellGameStage : IAdaptivityStage
                 // Any other ability throws.
                 throw new NotImplementedException();
         }
+    }
+
+    /// <summary>
+    /// The item's parameters follow from the stage's fixed values, so there is nothing to recalculate.
+    /// </summary>
+    public void UpdateItemParameter(AbilityType a)
+    {
     }
 
     private string CreateTaskId(int suffix)

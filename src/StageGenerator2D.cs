@@ -30,7 +30,7 @@ public class StageGenerator2D : IStageGenerator
                 {
                     for(int ring = 1; ring <= rings; ring++)
                     {
-                        Stage2D currentStage = new Dartboard2D(alpha, rings, pieces, 5.0f, ring);
+                        Dartboard2D currentStage = new Dartboard2D(alpha, rings, pieces, 5.0f, ring);
                         stages.Add(currentStage);
                     }
                 }

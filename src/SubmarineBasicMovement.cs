@@ -78,7 +78,7 @@ public class SubmarineBasicMovement : MonoBehaviour
                 this.player.Translate(Vector2.right * x + Vector2.up * y);
                 // Zero axis input shows the idle state, so the indicator updates every frame while
                 // control is allowed.
-                this.submarineGameManager.ChangeSubmarineNotificationMaterial(x == 0 && y == 0 ? SubmarineNoficationEvent.Idle : SubmarineNoficationEvent.Moves);
+                this.submarineGameManager.ChangeSubmarineNotificationMaterial(x == 0 && y == 0 ? SubmarineNoficationEvent.NotMoving : SubmarineNoficationEvent.Moving);
             }
             else
             {
@@ -86,7 +86,7 @@ public class SubmarineBasicMovement : MonoBehaviour
                 float testY = vertical * Time.deltaTime * speed;
                 float testZ = depth * Time.deltaTime * speed;
                 this.player.Translate(Vector3.right * testX + Vector3.up * testY + Vector3.forward * testZ);
-                this.submarineGameManager.ChangeSubmarineNotificationMaterial(testX == 0 && testY == 0 && testZ == 0 ? SubmarineNoficationEvent.Idle : SubmarineNoficationEvent.Moves);
+                this.submarineGameManager.ChangeSubmarineNotificationMaterial(testX == 0 && testY == 0 && testZ == 0 ? SubmarineNoficationEvent.NotMoving : SubmarineNoficationEvent.Moving);
             }
         }
     }

@@ -287,7 +287,7 @@ public class UfoStage2D : IAdaptivityStage
                 Func<List<float>, float> discriminationFunc = null, 
                 Func<List<float>, float> guessingProbFunc = null)
         {
-            if (abilityType == AbilityType.ufo2d|| abilityType == AbilityType.ufo3d||abilityType == AbilityType.ufo4d)
+            if (abilityType == AbilityType.Ufo || abilityType == AbilityType.ufo2d|| abilityType == AbilityType.ufo3d||abilityType == AbilityType.ufo4d)
             {
 
 

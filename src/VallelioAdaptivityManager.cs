@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AdaptivityCore;
-using AdaptivityCore.Persistence;
+using AdaptivityCore.AdaptivityCore.Persistence;
 using UnityEngine;
 
 

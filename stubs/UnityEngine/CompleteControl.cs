@@ -1,0 +1,253 @@
+// Stand-in for the Complete Control input asset (hInput, hManager, hUtility, KeyTarget, UIRebindKey,
+// NewInput, HardShellStudios.CompleteControl.ControllerKey): named actions answer to keyboard
+// bindings read from the engine's input state; the bindings are saved to KeyBindings.xml in the data
+// folder and can be rebound and inverted.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using HardShellStudios.CompleteControl;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace HardShellStudios.CompleteControl
+{
+    public enum ControllerKey
+    {
+        None = 0, A = 1, B = 2, X = 3, Y = 4, LeftBumper = 5, RightBumper = 6, Back = 7, Start = 8,
+        LeftStickClick = 9, RightStickClick = 10, LeftTrigger = 11, RightTrigger = 12,
+        DPadUp = 13, DPadDown = 14, DPadLeft = 15, DPadRight = 16,
+    }
+}
+
+/// <summary>Which of a binding's four keys is meant; the "Primary" names are the main keys.</summary>
+public enum KeyTarget
+{
+    Positive = 0,
+    Negative = 1,
+    PositiveAlt = 2,
+    NegativeAlt = 3,
+    PositivePrimary = 0,
+    NegativePrimary = 1,
+}
+
+public static class hInput
+{
+    internal sealed class Binding
+    {
+        public string UniqueName, Action;
+        public bool IsMouseAxis, IsController;
+        public KeyCode[] Keys = new KeyCode[4];
+        public ControllerKey ControllerKey;
+        public bool Inverted;
+
+        public Binding Copy() => new Binding
+        {
+            UniqueName = UniqueName, Action = Action, IsMouseAxis = IsMouseAxis, IsController = IsController,
+            Keys = (KeyCode[])Keys.Clone(), ControllerKey = ControllerKey, Inverted = Inverted,
+        };
+    }
+
+    private static List<Binding> bindings;
+
+    public static bool BlockInput { get; set; }
+
+    private static Binding Keyboard(string unique, string action, KeyCode positive, KeyCode negative, KeyCode positiveAlt, KeyCode negativeAlt) =>
+        new Binding { UniqueName = unique, Action = action, Keys = new[] { positive, negative, positiveAlt, negativeAlt } };
+
+    private static Binding Controller(string unique, string action, ControllerKey key) =>
+        new Binding { UniqueName = unique, Action = action, IsController = true, ControllerKey = key };
+
+    internal static List<Binding> Defaults() => new List<Binding>
+    {
+        Keyboard("submit_keyboard", "Submit", KeyCode.Return, KeyCode.None, KeyCode.Space, KeyCode.None),
+        Keyboard("cancel_keyboard", "Cancel", KeyCode.Escape, KeyCode.None, KeyCode.Backspace, KeyCode.None),
+        Keyboard("openMenu_keyboard", "OpenMenu", KeyCode.Escape, KeyCode.None, KeyCode.P, KeyCode.None),
+        Keyboard("toggleSound_keyboard", "ToggleSound", KeyCode.M, KeyCode.None, KeyCode.None, KeyCode.None),
+        Keyboard("toggleLight_keyboard", "ToggleLight", KeyCode.F, KeyCode.None, KeyCode.L, KeyCode.None),
+        Keyboard("lookAtTarget_keyboard", "LookAtTarget", KeyCode.T, KeyCode.None, KeyCode.None, KeyCode.None),
+        Keyboard("horizontal_keyboard", "Horizontal", KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow),
+        Keyboard("vertical_keyboard", "Vertical", KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow),
+        Keyboard("depth_keyboard", "Depth", KeyCode.E, KeyCode.Q, KeyCode.PageUp, KeyCode.PageDown),
+        new Binding { UniqueName = "lookX_mouse", Action = "Look X", IsMouseAxis = true },
+        new Binding { UniqueName = "lookY_mouse", Action = "Look Y", IsMouseAxis = true },
+        Controller("submit_joypad", "Submit", ControllerKey.A),
+        Controller("cancel_joypad", "Cancel", ControllerKey.B),
+        Controller("openMenu_joypad", "OpenMenu", ControllerKey.Start),
+        Controller("toggleSound_joypad", "ToggleSound", ControllerKey.Back),
+        Controller("toggleLight_joypad", "ToggleLight", ControllerKey.X),
+        Controller("lookAtTarget_joypad", "LookAtTarget", ControllerKey.Y),
+        new Binding { UniqueName = "lookX_joypad", Action = "Look X", IsController = true },
+        new Binding { UniqueName = "lookY_joypad", Action = "Look Y", IsController = true },
+    };
+
+    internal static List<Binding> Bindings
+    {
+        get
+        {
+            if (bindings == null) hManager.Load();
+            return bindings;
+        }
+        set => bindings = value;
+    }
+
+    internal static void Reset()
+    {
+        bindings = null;
+        BlockInput = false;
+    }
+
+    private static IEnumerable<Binding> Of(string action) => Bindings.Where(b => b.Action == action && !b.IsController);
+
+    private static Binding Named(string uniqueName) => Bindings.First(b => b.UniqueName == uniqueName);
+
+    public static float GetAxisRaw(string name)
+    {
+        if (BlockInput) return 0f;
+        float value = 0f;
+        foreach (Binding b in Of(name))
+        {
+            float v = b.IsMouseAxis
+                ? (name == "Look X" ? Input.mouseDeltaValue.x : Input.mouseDeltaValue.y) * 0.1f
+                : (Input.GetKey(b.Keys[0]) || Input.GetKey(b.Keys[2]) ? 1f : 0f) - (Input.GetKey(b.Keys[1]) || Input.GetKey(b.Keys[3]) ? 1f : 0f);
+            value += b.Inverted ? -v : v;
+        }
+        return Mathf.Clamp(value, -1f, 1f);
+    }
+
+    public static float GetAxis(string name) => GetAxisRaw(name);
+
+    public static bool GetButton(string name) => !BlockInput && Of(name).Any(b => b.Keys.Any(k => k != KeyCode.None && Input.GetKey(k)));
+
+    public static bool GetButtonDown(string name) => !BlockInput && Of(name).Any(b => b.Keys.Any(k => k != KeyCode.None && Input.GetKeyDown(k)));
+
+    public static bool GetButtonUp(string name) => !BlockInput && Of(name).Any(b => b.Keys.Any(k => k != KeyCode.None && Input.GetKeyUp(k)));
+
+    public static bool IsControllerConnected() => false;
+
+    public static KeyCode DetailsFromKey(string name, KeyTarget target) => Named(name).Keys[(int)target];
+
+    public static ControllerKey DetailsFromControllerKey(string name) => Named(name).ControllerKey;
+
+    public static bool GetAxisInvert(string name) => Named(name).Inverted;
+
+    public static void SetAxisInvert(string name, bool inverted)
+    {
+        Named(name).Inverted = inverted;
+        hManager.Save();
+    }
+
+    public static void ResetToDefault()
+    {
+        bindings = Defaults();
+        hManager.Save();
+    }
+
+    internal static void Rebind(string name, KeyTarget target, KeyCode key)
+    {
+        Named(name).Keys[(int)target] = key;
+        hManager.Save();
+    }
+
+    internal static void Rebind(string name, ControllerKey key)
+    {
+        Named(name).ControllerKey = key;
+        hManager.Save();
+    }
+}
+
+public static class hUtility
+{
+    public static string GetSavePath() => Path.Combine(Application.persistentDataPath, "KeyBindings.xml");
+}
+
+/// <summary>The scene component that loads the bindings, or writes the defaults at the first start.</summary>
+public class hManager : MonoBehaviour
+{
+    private static hManager active;
+
+    public static hManager Active() => active;
+
+    private void Awake()
+    {
+        active = this;
+        LoadPersonal();
+    }
+
+    public void LoadPersonal() => Load();
+
+    internal static void Load()
+    {
+        string path = hUtility.GetSavePath();
+        List<hInput.Binding> result = hInput.Defaults();
+        if (File.Exists(path))
+        {
+            foreach (XElement e in XDocument.Load(path).Root.Elements("Binding"))
+            {
+                hInput.Binding b = result.FirstOrDefault(x => x.UniqueName == (string)e.Attribute("name"));
+                if (b == null) continue;
+                b.Keys = ((string)e.Attribute("keys")).Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();
+                b.ControllerKey = (ControllerKey)Enum.Parse(typeof(ControllerKey), (string)e.Attribute("controller"));
+                b.Inverted = (bool)e.Attribute("inverted");
+            }
+            hInput.Bindings = result;
+        }
+        else
+        {
+            hInput.Bindings = result;
+            Save();
+        }
+    }
+
+    internal static void Save()
+    {
+        Directory.CreateDirectory(Application.persistentDataPath);
+        new XDocument(new XElement("KeyBindings", hInput.Bindings.Select(b => new XElement("Binding",
+            new XAttribute("name", b.UniqueName), new XAttribute("action", b.Action),
+            new XAttribute("keys", string.Join(",", b.Keys)), new XAttribute("controller", b.ControllerKey),
+            new XAttribute("inverted", b.Inverted))))).Save(hUtility.GetSavePath());
+    }
+}
+
+public static class NewInput
+{
+    public static string GetDisplayName(KeyCode key) => key.ToString();
+}
+
+/// <summary>A rebinding button: clicked, it takes the next key pressed for its binding and shows it.</summary>
+public class UIRebindKey : MonoBehaviour
+{
+    public string UniqueName { get; set; }
+    public KeyTarget KeyTarget { get; set; }
+    public bool IsControllerKey { get; set; }
+
+    private int listeningSince = -1;
+
+    private void Start()
+    {
+        GetComponent<Button>().onClick.AddListener(() => listeningSince = Time.frameCount);
+        Show();
+    }
+
+    private void Show()
+    {
+        TMP_Text label = GetComponentInChildren<TMP_Text>();
+        if (label == null || UniqueName == null) return;
+        label.text = IsControllerKey ? hInput.DetailsFromControllerKey(UniqueName).ToString() : NewInput.GetDisplayName(hInput.DetailsFromKey(UniqueName, KeyTarget));
+    }
+
+    private void Update()
+    {
+        if (listeningSince < 0 || Time.frameCount <= listeningSince || IsControllerKey) return;
+        foreach (KeyCode key in Input.pressed)
+        {
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) continue;
+            listeningSince = -1;
+            hInput.Rebind(UniqueName, KeyTarget, key);
+            Show();
+            return;
+        }
+    }
+}

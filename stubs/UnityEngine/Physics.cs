@@ -1,0 +1,316 @@
+// Stand-in for the Unity engine's physics (UnityEngine), the plainest that the games need: collider
+// shapes as world boxes and spheres, trigger and collision messages from their overlap each fixed
+// step, Rigidbody velocity, raycasts, and OnMouseEnter/OnMouseExit from a ray under the mouse.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        public bool isTrigger;
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        public Bounds bounds => WorldBounds();
+
+        internal virtual Bounds LocalBounds() => new Bounds(Vector3.zero, Vector3.one);
+
+        /// <summary>The axis-aligned box around the transformed local shape.</summary>
+        internal Bounds WorldBounds()
+        {
+            Bounds local = LocalBounds();
+            Vector3 min = local.min, max = local.max;
+            var result = new Bounds(transform.TransformPoint(min), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+            {
+                var corner = new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z);
+                result.Encapsulate(transform.TransformPoint(corner));
+            }
+            return result;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override Bounds LocalBounds() => new Bounds(center, size);
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Bounds LocalBounds() => new Bounds(center, Vector3.one * radius * 2f);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        public float height = 2f;
+        public int direction = 1;
+
+        internal override Bounds LocalBounds()
+        {
+            Vector3 size = Vector3.one * radius * 2f;
+            size[direction] = Math.Max(height, radius * 2f);
+            return new Bounds(center, size);
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+        public bool convex;
+        internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds();
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+        internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.one);
+
+        internal Bounds WorldBounds()
+        {
+            Bounds local = LocalBounds();
+            Vector3 a = transform.TransformPoint(local.min), b = transform.TransformPoint(local.max);
+            var result = new Bounds(a, Vector3.zero);
+            result.Encapsulate(b);
+            result.Encapsulate(transform.TransformPoint(new Vector3(local.min.x, local.max.y, 0)));
+            result.Encapsulate(transform.TransformPoint(new Vector3(local.max.x, local.min.y, 0)));
+            return result;
+        }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        internal override Bounds LocalBounds() => new Bounds(offset, new Vector3(size.x, size.y, 0));
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+        internal override Bounds LocalBounds() => new Bounds(offset, new Vector3(radius * 2f, radius * 2f, 0));
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public Vector3 angularVelocity;
+        public bool isKinematic;
+        public bool useGravity = true;
+        public float mass = 1f;
+        public float drag;
+
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public void MovePosition(Vector3 position) => transform.position = position;
+        public void AddForce(Vector3 force) => velocity += force / Math.Max(mass, 1e-4f) * Time.fixedDeltaTime;
+    }
+
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+        public bool isKinematic;
+        public float gravityScale;
+    }
+
+    public struct ContactPoint
+    {
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+    }
+
+    public class Collision
+    {
+        internal Collider other;
+        internal ContactPoint[] contactPoints;
+        public Collider collider => other;
+        public Transform transform => other.transform;
+        public GameObject gameObject => other.gameObject;
+        public ContactPoint[] contacts => contactPoints;
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Vector3 point { get; internal set; }
+        public float distance { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public static bool queriesHitTriggers { get; set; } = true;
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
+            Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
+            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) =>
+            Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            Vector3 dir = direction.normalized;
+            float best = maxDistance;
+            bool found = false;
+            foreach (Collider c in PhysicsWorld.Colliders())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if (PhysicsWorld.RayBox(origin, dir, c.WorldBounds(), out float distance) && distance <= best)
+                {
+                    best = distance;
+                    hitInfo = new RaycastHit { collider = c, distance = distance, point = origin + dir * distance };
+                    found = true;
+                }
+            }
+            return found;
+        }
+    }
+
+    internal static class PhysicsWorld
+    {
+        private static HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+        private static GameObject hovered;
+
+        internal static void Reset()
+        {
+            touching.Clear();
+            hovered = null;
+        }
+
+        internal static IEnumerable<Collider> Colliders() => Runtime.Live<Collider>().Where(c => c.enabled);
+
+        private static IEnumerable<Collider2D> Colliders2D() => Runtime.Live<Collider2D>();
+
+        internal static bool RayBox(Vector3 origin, Vector3 dir, Bounds b, out float distance)
+        {
+            float tMin = 0f, tMax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(dir[i]) < 1e-8f)
+                {
+                    if (origin[i] < b.min[i] || origin[i] > b.max[i]) { distance = 0; return false; }
+                    continue;
+                }
+                float t1 = (b.min[i] - origin[i]) / dir[i], t2 = (b.max[i] - origin[i]) / dir[i];
+                tMin = Math.Max(tMin, Math.Min(t1, t2));
+                tMax = Math.Min(tMax, Math.Max(t1, t2));
+            }
+            distance = tMin;
+            return tMin <= tMax;
+        }
+
+        /// <summary>One fixed step: bodies move by their velocity, then contacts are compared with the last step.</summary>
+        internal static void Step()
+        {
+            float dt = Time.fixedDeltaTime;
+            foreach (Rigidbody body in Runtime.Live<Rigidbody>().ToList())
+            {
+                if (body.isKinematic) continue;
+                if (body.useGravity) body.velocity += Physics.gravity * dt;
+                body.transform.position += body.velocity * dt;
+            }
+            foreach (Rigidbody2D body in Runtime.Live<Rigidbody2D>().ToList())
+            {
+                if (!body.isKinematic) body.transform.position += (Vector3)(body.velocity * dt);
+            }
+
+            var now = new HashSet<(Component, Component)>();
+            var colliders = Colliders().ToList();
+            var boxes = colliders.Select(c => c.WorldBounds()).ToList();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider a = colliders[i], b = colliders[j];
+                    if (a.gameObject == b.gameObject || !boxes[i].Intersects(boxes[j])) continue;
+                    if (!a.isTrigger && !b.isTrigger && a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    now.Add((a, b));
+                }
+            }
+            var colliders2D = Colliders2D().ToList();
+            var boxes2D = colliders2D.Select(c => c.WorldBounds()).ToList();
+            for (int i = 0; i < colliders2D.Count; i++)
+            {
+                for (int j = i + 1; j < colliders2D.Count; j++)
+                {
+                    if (colliders2D[i].gameObject == colliders2D[j].gameObject) continue;
+                    Bounds p = boxes2D[i], q = boxes2D[j];
+                    if (p.min.x <= q.max.x && p.max.x >= q.min.x && p.min.y <= q.max.y && p.max.y >= q.min.y) now.Add((colliders2D[i], colliders2D[j]));
+                }
+            }
+
+            foreach (var pair in now)
+            {
+                bool entered = !touching.Contains(pair);
+                Send(pair.Item1, pair.Item2, entered ? "Enter" : "Stay");
+                Send(pair.Item2, pair.Item1, entered ? "Enter" : "Stay");
+            }
+            foreach (var pair in touching)
+            {
+                if (now.Contains(pair) || !pair.Item1 || !pair.Item2) continue;
+                Send(pair.Item1, pair.Item2, "Exit");
+                Send(pair.Item2, pair.Item1, "Exit");
+            }
+            touching = now;
+        }
+
+        private static void Send(Component self, Component other, string phase)
+        {
+            if (!self || !other) return;
+            string message;
+            object argument = other;
+            if (self is Collider2D selfCollider2D)
+            {
+                if (!selfCollider2D.isTrigger && !((Collider2D)other).isTrigger) return;
+                message = "OnTrigger" + phase + "2D";
+            }
+            else if (((Collider)self).isTrigger || ((Collider)other).isTrigger)
+            {
+                message = "OnTrigger" + phase;
+            }
+            else
+            {
+                message = "OnCollision" + phase;
+                Vector3 point = ((Collider)other).WorldBounds().center;
+                argument = new Collision { other = (Collider)other, contactPoints = new[] { new ContactPoint { point = point, normal = (self.transform.position - point).normalized } } };
+            }
+            var targets = new List<GameObject> { self.gameObject };
+            Rigidbody body = self is Collider c ? c.attachedRigidbody : null;
+            if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
+            foreach (GameObject target in targets) Runtime.SendMessageToObject(target, message, argument);
+        }
+
+        /// <summary>OnMouseEnter and OnMouseExit for the collider under the mouse, seen from the main camera.</summary>
+        internal static void MouseStep()
+        {
+            Camera camera = Camera.main ?? Runtime.Live<Camera>().FirstOrDefault();
+            GameObject now = null;
+            if (camera != null)
+            {
+                Ray ray = camera.ScreenPointToRay(Input.mousePosition);
+                if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit hit, camera.farClipPlane, Physics.DefaultRaycastLayers))
+                {
+                    now = hit.collider.gameObject;
+                }
+            }
+            if (now == hovered) return;
+            GameObject before = hovered;
+            hovered = now;
+            if (before) Runtime.SendMessageToObject(before, "OnMouseExit");
+            if (now) Runtime.SendMessageToObject(now, "OnMouseEnter");
+        }
+    }
+}
