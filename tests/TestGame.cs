@@ -35,6 +35,14 @@ namespace Tests
 
         public string Screen() => Host.Screen();
 
+        /// <summary>Hands run data to a game scene as the menus do, and loads it.</summary>
+        public void Play(BaseRunData runData, string scene)
+        {
+            GameManager.Instance.RunDataToLoad = runData;
+            Engine.LoadScene(scene);
+            Host.Frames(2);
+        }
+
         /// <summary>First start with the given language: language, permissions and a first profile.</summary>
         public static TestGame FirstStart(string profile = "Anna", string data = null, int seed = 1, bool development = false)
         {
