@@ -82,6 +82,7 @@ namespace Host
                 case "mouse": Mouse(argument, false); break;
                 case "mouseclick": Mouse(argument, true); break;
                 case "screen": output.Write(Screen()); break;
+                case "focus": Engine.SetFocus(argument != "off"); Frames(1); break;
                 case "quit": Application.Quit(); Frames(1); break;
                 default: output.WriteLine("unknown command: " + line); break;
             }

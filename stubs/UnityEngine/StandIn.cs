@@ -72,6 +72,12 @@ namespace UnityEngine.StandIn
 
         public static IEnumerable<GameObject> Children(GameObject go) => go.transform.children.Select(t => t.gameObject).ToList();
 
+        /// <summary>The window gains or loses focus: OnApplicationFocus goes to every active script.</summary>
+        public static void SetFocus(bool hasFocus)
+        {
+            foreach (GameObject root in Runtime.AllRoots()) Runtime.SendMessageToAll(root, "OnApplicationFocus", hasFocus);
+        }
+
         public static void Press(KeyCode key) => Input.Press(key);
         public static void Release(KeyCode key) => Input.Release(key);
         public static void MoveMouse(Vector2 position) => Input.MoveMouse(position);
