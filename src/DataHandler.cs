@@ -8,15 +8,14 @@ using UnityEngine;
 
 /// <summary>
 /// Talks to the research data server: checks that it is reachable and sends finished estimation
-/// sessions. Lives in the Start scene. Its coroutines poll the request each frame and yield its
-/// result last, for CoroutineWithData.
+/// sessions. Lives in the Start scene. Its coroutines yield their result last, for CoroutineWithData.
 /// </summary>
 public class DataHandler : MonoBehaviour
 {
     /// <summary>
-    /// Base address of the research data server, e.g. "http://127.0.0.1:5080/".
+    /// Base address of the research data server, set in the Start scene.
     /// </summary>
-    [SerializeField] private string baseAddress = "http://127.0.0.1:5080/";
+    [SerializeField] private string baseAddress;
 
     private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -35,31 +34,25 @@ public class DataHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Asks the server's status route; yields true last when it answers with success.
+    /// Asks the server's status route; yields true when it answers with success.
     /// </summary>
     public IEnumerator IsApiConnectionAvailable()
     {
-        Task<HttpResponseMessage> request = Task.Run(() => client.GetAsync(Url("api/status")));
-        while (!request.IsCompleted)
-        {
-            yield return null;
-        }
-        yield return Succeeded(request) && request.Result.IsSuccessStatusCode;
+        HttpResponseMessage response = Send(new HttpRequestMessage(HttpMethod.Get, Url("api/status")));
+        yield return response != null && response.IsSuccessStatusCode;
     }
 
     /// <summary>
-    /// Posts the session JSON for the ability; yields the HTTP status as a long last (200 is
-    /// success, 0 when the server could not be reached).
+    /// Posts the session JSON for the ability; yields the HTTP status as a long (200 is success,
+    /// 0 when the server could not be reached).
     /// </summary>
     public IEnumerator SaveEstimationSession(string estimationSessionJson, AbilityType abilityType)
     {
-        Task<HttpResponseMessage> request = Task.Run(() => client.PostAsync(Url("api/sessions/" + abilityType),
-            new StringContent(estimationSessionJson, Encoding.UTF8, "application/json")));
-        while (!request.IsCompleted)
+        HttpResponseMessage response = Send(new HttpRequestMessage(HttpMethod.Post, Url("api/sessions/" + abilityType))
         {
-            yield return null;
-        }
-        yield return Succeeded(request) ? (long)request.Result.StatusCode : 0L;
+            Content = new StringContent(estimationSessionJson, Encoding.UTF8, "application/json")
+        });
+        yield return response != null ? (long)response.StatusCode : 0L;
     }
 
     private string Url(string route)
@@ -67,13 +60,20 @@ public class DataHandler : MonoBehaviour
         return baseAddress.TrimEnd('/') + "/" + route;
     }
 
-    private static bool Succeeded(Task<HttpResponseMessage> request)
+    /// <summary>
+    /// Waits for the answer, so the result is there in the frame the coroutine starts; null when
+    /// the server could not be reached.
+    /// </summary>
+    private static HttpResponseMessage Send(HttpRequestMessage request)
     {
-        if (request.Status != TaskStatus.RanToCompletion)
+        try
         {
-            Debug.LogWarning("Research data server not reached: " + request.Exception?.GetBaseException().Message);
-            return false;
+            return client.Send(request);
         }
-        return true;
+        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+        {
+            Debug.LogWarning("Research data server not reached: " + e.Message);
+            return null;
+        }
     }
 }

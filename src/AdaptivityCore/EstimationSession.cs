@@ -160,8 +160,8 @@ namespace AdaptivityCore
         /// <summary>
         /// The item with the most information at the current ability among those not denied and not
         /// answered in this session (of the stage, unless it is null), ties by pool order. When none
-        /// is left, the answered ones that are not denied; null when all are denied. Until an answer
-        /// or a denial it returns the same item again.
+        /// is left, the answered ones that are not denied; null when all are denied. Until an answer,
+        /// a denial or a reset of the denials it returns the same item again.
         /// </summary>
         public AdaptivityItem GetNextItem(IAdaptivityStage stage)
         {
@@ -192,6 +192,7 @@ namespace AdaptivityCore
         public void ResetDeniedItems()
         {
             deniedItems.Clear();
+            selectionValid = false;
         }
 
         /// <summary>
@@ -202,10 +203,6 @@ namespace AdaptivityCore
         public void AnswerItem(AdaptivityItem.AnswerState outcome, AdaptivityItem item, object additionalData)
         {
             AdaptivityItem answered = item ?? currentItem;
-            if (answered == null)
-            {
-                return;
-            }
             answered.Outcome = outcome;
             answeredItems.Add(answered);
             selectionValid = false;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 namespace DataServer
 {
     /// <summary>
-    /// Listens on http://127.0.0.1:PORT/ and answers
+    /// Listens on http://127.0.0.1:PORT/ (also named localhost) and answers
     /// GET /api/status (200 "ok": the server is reachable) and
     /// POST /api/sessions/ABILITY (the session JSON; stored as FOLDER/ABILITY/GUID.json, where GUID
     /// is the session's "guid" field, then 200). Anything else gets 404, a body that is not a JSON
@@ -27,6 +27,7 @@ namespace DataServer
             Port = port;
             Folder = Path.GetFullPath(folder);
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public int Port { get; }
