@@ -89,5 +89,6 @@ public class TranslateDropdown : MonoBehaviour
                 this.GetComponent<TMP_Dropdown>().options[i].text = LanguageHelper.GetText(originalTexts[i].Substring(2));
             }
         }
+        this.GetComponent<TMP_Dropdown>().RefreshShownValue();
     }
 }

@@ -10,7 +10,8 @@ namespace Host
 {
     /// <summary>
     /// The MainMenu scene: MainMenuManager (with the background image the menus set) and one
-    /// prefab per screen, an EventSystem with CustomInputModule and a TransitionManager.
+    /// prefab per screen, an EventSystem with CustomInputModule, background effects under a
+    /// QualityEnabler and a TransitionManager.
     /// </summary>
     public static class MainMenuScene
     {
@@ -28,6 +29,9 @@ namespace Host
                 field.SetValue(mainMenuManager, Views.Make(char.ToUpperInvariant(field.Name[0]) + field.Name.Substring(1)));
             }
             EventSystemObject("EventSystem");
+            GameObject effects = Go("BackgroundEffects");
+            Add<ParticleSystem>(Go("Particles", effects.transform));
+            Add<Utility.QualityEnabler>(effects, "minQuality", 3);
             Add<TransitionManager>(Go("TransitionManager"), "loadingObject", Views.Make("LoadingScreen"));
         }
 

@@ -31,6 +31,8 @@ namespace Host
         public static GameObject MainView() => Prefab(() =>
         {
             var (root, menu) = Screen<MainMenu>("MainView", null);
+            Add<BackgroundImageController>(Image(root.transform, "Background").gameObject, "timeForEachBackground", 8f,
+                "backgrounds", new object[] { Sprite("Background1"), Sprite("Background2"), Sprite("Background3") });
             Button(root.transform, "##mainMenu_Campaign", menu, "ChangeMenu", (int)MenuType.CampaignView);
             Button(root.transform, "##mainMenu_Practice", menu, "ChangeMenu", (int)MenuType.PracticeView);
             Button(root.transform, "##mainMenu_HighScores", menu, "StartHighScoreMenu");

@@ -216,7 +216,7 @@ public static class NewInput
     public static string GetDisplayName(KeyCode key) => key.ToString();
 }
 
-/// <summary>A rebinding button: clicked, it takes the next key pressed for its binding and shows it.</summary>
+/// <summary>A rebinding button that shows its binding: clicked, it takes the next key pressed for it.</summary>
 public class UIRebindKey : MonoBehaviour
 {
     public string UniqueName { get; set; }
@@ -240,6 +240,7 @@ public class UIRebindKey : MonoBehaviour
 
     private void Update()
     {
+        if (listeningSince < 0 || IsControllerKey) Show();
         if (listeningSince < 0 || Time.frameCount <= listeningSince || IsControllerKey) return;
         foreach (KeyCode key in Input.pressed)
         {

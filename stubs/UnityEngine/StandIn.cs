@@ -77,7 +77,12 @@ namespace UnityEngine.StandIn
         public static void MoveMouse(Vector2 position) => Input.MoveMouse(position);
         public static void Scroll(Vector2 delta) => Input.scroll = delta;
 
-        public static void Click(Button button) => button.Press();
+        /// <summary>A pointer click: it selects the button, as UGUI does, then presses it.</summary>
+        public static void Click(Button button)
+        {
+            if (button.IsInteractable() && button.navigation.mode != Navigation.Mode.None) button.Select();
+            button.Press();
+        }
         public static void Toggle(Toggle toggle) => toggle.Submit();
         public static void Type(TMP_InputField field, string text) => field.Type(text);
 
