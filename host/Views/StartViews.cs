@@ -59,7 +59,9 @@ namespace Host
             var (root, menu) = Screen<PermissionsSettingsMenu>("PermissionsSettingsView", "##permissionsSettingsMenu_Title");
             Text(root.transform, "##permissionsSettingsMenu_Text");
             Set(menu, "isDbSavingAllowedToggle", Toggle(root.transform, "AllowSaving", "##permissionsSettingsMenu_AllowSaving", menu, "OnIsDbSavingAllowedToggled"));
-            Set(menu, "isDbSavingAllowedViaWifiOnlyToggle", Toggle(root.transform, "WifiOnly", "##permissionsSettingsMenu_WifiOnly", menu, "OnIsDbSavingAllowedViaWifiOnlyToggled"));
+            Toggle wifiOnly = Toggle(root.transform, "WifiOnly", "##permissionsSettingsMenu_WifiOnly", menu, "OnIsDbSavingAllowedViaWifiOnlyToggled");
+            wifiOnly.interactable = false;
+            Set(menu, "isDbSavingAllowedViaWifiOnlyToggle", wifiOnly);
             Set(menu, "gameSettings", StartScene.Settings);
             // Start relies on the order Cancel, Reset, Save.
             Button(root.transform, "##standard_Cancel", menu, "OnCancel");

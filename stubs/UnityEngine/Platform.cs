@@ -252,7 +252,17 @@ namespace UnityEngine
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
                 property.Readable = true;
                 property.Writable = true;
+                if (property.PropertyType == typeof(string)) property.ValueProvider = new EmptyForNull(property.ValueProvider);
                 return property;
+            }
+
+            /// <summary>Unity writes a null string as "".</summary>
+            private sealed class EmptyForNull : IValueProvider
+            {
+                private readonly IValueProvider inner;
+                public EmptyForNull(IValueProvider inner) { this.inner = inner; }
+                public object GetValue(object target) => inner.GetValue(target) ?? "";
+                public void SetValue(object target, object value) => inner.SetValue(target, value);
             }
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
