@@ -365,7 +365,7 @@ public class Mode2Manager : MonoBehaviour
 
     protected virtual void LoadDifficulty()
     {
-        this.RunData = GameManager.Instance.RunDataToLoad as GM2RunData;
+        this.SetupRunData();
 
         if (RunData.IsAdaptivityEnabled)
         {

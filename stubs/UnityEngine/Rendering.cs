@@ -212,7 +212,7 @@ namespace UnityEngine
     {
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Vector3[] points = new Vector3[0];
+        public Vector3[] points = new Vector3[2];
 
         public int positionCount
         {
