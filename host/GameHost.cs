@@ -40,6 +40,7 @@ namespace Host
         /// <summary>Starts the game at the Start scene and runs its first frame.</summary>
         public void Start(bool recordAudio = false)
         {
+            ResetGameStatics();
             Directory.CreateDirectory(DataPath);
             Engine.Reset(DataPath, Seed, Development);
             Engine.Log = line => log.WriteLine(line);
@@ -49,6 +50,17 @@ namespace Host
             Scenes.Register();
             Engine.LoadScene("Start");
             Frames(1);
+        }
+
+        private static List<(System.Reflection.FieldInfo field, object value)> initialStatics;
+
+        /// <summary>The game's static state as a new process has it: every static field back at its first value.</summary>
+        private static void ResetGameStatics()
+        {
+            initialStatics ??= typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToList();
+            foreach (var (field, value) in initialStatics) field.SetValue(null, value);
         }
 
         public void Frames(int count)

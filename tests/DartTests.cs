@@ -33,18 +33,10 @@ namespace Tests
             foreach (var (distance, plus, minus) in axes) game.Host.Hold(distance > 0 ? plus : minus, Mathf.Abs(distance) / 3f);
         }
 
-        /// <summary>Until the achievements view (issue 4) is in the tree, the list that PersistenceManager checks is an empty one.</summary>
-        private static void AchievementsList()
-        {
-            if (Build.Get<GameObject>(PersistenceManager.Instance, "achievementsList") == null)
-                Build.Set(PersistenceManager.Instance, "achievementsList", Build.Prefab(() => Build.Add<ShowAchievementsMenu>(Build.Go("AchievementsList")).gameObject));
-        }
-
         /// <summary>A first start, then the scene with the run data as the menus hand it over; M mutes the sonification, which the tests do not hear.</summary>
         private static TestGame Start(BaseRunData run, string scene)
         {
             TestGame game = TestGame.FirstStart();
-            AchievementsList();
             game.Play(run, scene);
             game.Run("key M");
             return game;
