@@ -470,7 +470,7 @@ public class PinataGameManager : MonoBehaviour
             {
                 UnityEngine.Debug.Log("TargetNotHit & hit Distance < actualTolerance");
                 // Y uses the negated target and a larger minimum distance (0.35).
-                pinataController.SpawnPinata(-targetValue - Mathf.Sign(hitDistanceValue) * (minSpawnDistanceY - Mathf.Abs(hitDistanceValue)));
+                pinataController.SpawnPinata(-targetValue + Mathf.Sign(hitDistanceValue) * (minSpawnDistanceY - Mathf.Abs(hitDistanceValue)));
             }
             else
             {

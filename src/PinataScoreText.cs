@@ -37,9 +37,9 @@ public class PinataScoreText : MonoBehaviour
 
     private void UpdateScore(int newScore)
     {
-        // Changes build up against the displayed score, so updates that arrive during an animation
+        // The delta is taken against the displayed score, so updates that arrive during an animation
         // merge into one delta.
-        scoreDelta += newScore - score;
+        scoreDelta = newScore - score;
 
         if (scoreDelta != 0)
         {

@@ -212,7 +212,8 @@ namespace UnityEngine
     {
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Vector3[] points = new Vector3[0];
+        /// <summary>A new line has two points, as in Unity.</summary>
+        public Vector3[] points = { Vector3.zero, Vector3.forward };
 
         public int positionCount
         {

@@ -490,7 +490,7 @@ namespace UnityEngine
             if (quitRequested && !hasQuit) PerformQuit();
         }
 
-        private static void RunStarts()
+        internal static void RunStarts()
         {
             while (true)
             {

@@ -77,9 +77,10 @@ namespace UnityEngine.StandIn
         public static void MoveMouse(Vector2 position) => Input.MoveMouse(position);
         public static void Scroll(Vector2 delta) => Input.scroll = delta;
 
-        public static void Click(Button button) => button.Press();
-        public static void Toggle(Toggle toggle) => toggle.Submit();
-        public static void Type(TMP_InputField field, string text) => field.Type(text);
+        /// <summary>Input reaches the UI in a frame's Update, after the Starts of objects made since the last frame.</summary>
+        public static void Click(Button button) { Runtime.RunStarts(); button.Press(); }
+        public static void Toggle(Toggle toggle) { Runtime.RunStarts(); toggle.Submit(); }
+        public static void Type(TMP_InputField field, string text) { Runtime.RunStarts(); field.Type(text); }
 
         /// <summary>An inspector-set listener; with dynamic true the event's own argument is passed on.</summary>
         public static void Listen(UnityEventBase unityEvent, Object target, string method, object argument = null, bool dynamic = false) =>
