@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's audio (UnityEngine, UnityEngine.Audio). Clips are silent; what is
-// real is the filter chain: once a frame every enabled AudioSource's OnAudioFilterRead filters get a
-// buffer covering that frame's time, and the mixed result can be written to a WAV file by the host.
+// real is the filter chain: while the host records the sound, once a frame every enabled
+// AudioSource's OnAudioFilterRead filters get a buffer covering that frame's time, and the mix is
+// kept for the host to write to a WAV file.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,6 +81,11 @@ namespace UnityEngine
             int frames = (int)Math.Floor(sampleClock);
             sampleClock -= frames;
             if (frames <= 0) return;
+            double chunkStart = dspTime;
+            dspTime += (double)frames / outputSampleRate;
+            // Nothing is played here: the filters run while the sound is recorded.
+            if (!recording) return;
+            dspTime = chunkStart;
             const int channels = 2;
             var mix = new float[frames * channels];
             foreach (AudioSource source in Runtime.Live<AudioSource>().ToList())
@@ -95,8 +101,8 @@ namespace UnityEngine
                 float gain = source.mute ? 0f : 1f;
                 for (int i = 0; i < data.Length; i++) mix[i] += data[i] * gain;
             }
-            dspTime += (double)frames / outputSampleRate;
-            if (recording) output.AddRange(mix);
+            dspTime = chunkStart + (double)frames / outputSampleRate;
+            output.AddRange(mix);
         }
     }
 }

@@ -83,14 +83,19 @@ namespace UnityEngine.StandIn
         public static void MoveMouse(Vector2 position) => Input.MoveMouse(position);
         public static void Scroll(Vector2 delta) => Input.scroll = delta;
 
-        /// <summary>A pointer click: it selects the button, as UGUI does, then presses it.</summary>
+        /// <summary>
+        /// A pointer click: it selects the button, as UGUI does, then presses it. Input reaches the UI
+        /// in a frame's Update, after the Starts of objects made since the last frame.
+        /// </summary>
         public static void Click(Button button)
         {
+            Runtime.RunStarts();
             if (button.IsInteractable() && button.navigation.mode != Navigation.Mode.None) button.Select();
             button.Press();
         }
-        public static void Toggle(Toggle toggle) => toggle.Submit();
-        public static void Type(TMP_InputField field, string text) => field.Type(text);
+
+        public static void Toggle(Toggle toggle) { Runtime.RunStarts(); toggle.Submit(); }
+        public static void Type(TMP_InputField field, string text) { Runtime.RunStarts(); field.Type(text); }
 
         /// <summary>An inspector-set listener; with dynamic true the event's own argument is passed on.</summary>
         public static void Listen(UnityEventBase unityEvent, Object target, string method, object argument = null, bool dynamic = false) =>
