@@ -241,6 +241,7 @@ public class ShellGameManager : MonoBehaviour
         SetupRunData();
 
         ResetAllTimers();
+        lastMousePosition = Input.mousePosition;
         // Sonification stays muted until shuffling ends so the nut's position cannot be heard
         // during spawning and shuffling.
         AudioManager.Instance.GameModeMutedSonification = true;
