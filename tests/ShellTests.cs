@@ -20,12 +20,7 @@ namespace Tests
         /// <summary>The shell game started as the difficulty select starts it, the mouse resting off the tables.</summary>
         private static TestGame Start(ShellGameRunData runData)
         {
-            // A fresh process: the adaptivity manager is a static singleton that outlives a game.
-            typeof(VallelioAdaptivityManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             TestGame game = TestGame.FirstStart();
-            // The achievements list prefab comes with the main-menu views (issue 4); until then a blank one.
-            if (Host.Build.Get<GameObject>(PersistenceManager.Instance, "achievementsList") == null)
-                Host.Build.Set(PersistenceManager.Instance, "achievementsList", Engine.Asset(() => new GameObject("AchievementsList", typeof(ShowAchievementsMenu))));
             game.Run("mouse 5 5");
             game.Play(runData, "Game42");
             return game;
