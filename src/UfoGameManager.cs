@@ -248,7 +248,8 @@ public class UfoGameManager : MonoBehaviour
             return;
         }
 
-        if (ingameMenuManager.IsGamePlaying())
+        // A campaign game over from a catch leaves no wanted human before the menu stops play.
+        if (ingameMenuManager.IsGamePlaying() && WantedHuman != null)
         {
             CheckHumanDistance();
 

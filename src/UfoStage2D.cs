@@ -383,8 +383,7 @@ public class UfoStage2D : IAdaptivityStage
             // Calculate parameter for each item
             foreach (AdaptivityHuman item in items)
             {
-                // Nine zeros, one per enum name; the Insert calls below shift them, so only the
-                // inserted slots hold real values.
+                // Nine zeros, one per enum name; each value below is put at its own index.
                 List<float> parameter = new List<float>();
                 // Create parameter list with empty values
                 for (int i = 0; i < Enum.GetNames(typeof(Ufo2DStageParamIndices)).Length; i++)
@@ -426,27 +425,25 @@ public class UfoStage2D : IAdaptivityStage
                 {
 
 
-                    // Insert, not assignment: inserting in this order puts each value at its enum
-                    // index only because every earlier index is already filled, which is why
-                    // HUMAN_DISTANCE is inserted before COLOR_RATIO and HIDE_DISTANCE_TEXT.
-                    parameter.Insert((int)Ufo2DStageParamIndices.HUMAN_COUNT, items.Count);
+                    // Assigned, not inserted, so each value stays at its enum index.
+                    parameter[(int)Ufo2DStageParamIndices.HUMAN_COUNT] = items.Count;
 
                     float delta_x = Mathf.Abs(x - pl.x);
                     float z = Mathf.Abs(y - pl.z);
-                    parameter.Insert((int)Ufo2DStageParamIndices.X_DISTANCE, delta_x);
+                    parameter[(int)Ufo2DStageParamIndices.X_DISTANCE] = delta_x;
 
-                    parameter.Insert((int)Ufo2DStageParamIndices.Z_DISTANCE, z);
-                    parameter.Insert((int)Ufo2DStageParamIndices.DEGREE, 0);
-                    parameter.Insert((int)Ufo2DStageParamIndices.BLOCKS, cityBlockPositions.Length);
-                    parameter.Insert((int)Ufo2DStageParamIndices.HUMAN_DISTANCE,  Vector2.Distance(new Vector2(x, y),new Vector2(pl.x,pl.z)));
+                    parameter[(int)Ufo2DStageParamIndices.Z_DISTANCE] = z;
+                    parameter[(int)Ufo2DStageParamIndices.DEGREE] = 0;
+                    parameter[(int)Ufo2DStageParamIndices.BLOCKS] = cityBlockPositions.Length;
+                    parameter[(int)Ufo2DStageParamIndices.HUMAN_DISTANCE] = Vector2.Distance(new Vector2(x, y),new Vector2(pl.x,pl.z));
 
                     // Share of this colour in the crowd, e.g. 6 red of 30 humans gives 0.2.
                     // Division by zero gives NaN or infinity when humanCount is 0.
                     float colorRatio =  ((float)colorDistribution[item.Color])/ humanCount;
 
-                    parameter.Insert((int)Ufo2DStageParamIndices.COLOR_RATIO, colorRatio);
+                    parameter[(int)Ufo2DStageParamIndices.COLOR_RATIO] = colorRatio;
 
-                    parameter.Insert((int)Ufo2DStageParamIndices.HIDE_DISTANCE_TEXT, item.HideDistanceTextThreshold);
+                    parameter[(int)Ufo2DStageParamIndices.HIDE_DISTANCE_TEXT] = item.HideDistanceTextThreshold;
 
                     item.Difficulty = this.difficultyFuncUfo2D(parameter);
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's navigation (UnityEngine.AI, with NavMeshSurface from the navigation
-// components package): the walkable area is the ground of the objects a surface was built from;
-// agents walk to their destination in a straight line at their speed.
+// components package): the walkable area is the ground under the render meshes of the scene when a
+// surface is built; agents walk to their destination in a straight line at their speed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,20 +50,17 @@ namespace UnityEngine.AI
 
     public class NavMeshSurface : Behaviour
     {
-        /// <summary>Records the ground under every renderer and collider below this object.</summary>
+        /// <summary>Records the ground under every rendered mesh of the loaded objects, as the default settings collect them.</summary>
         public void BuildNavMesh()
         {
             NavMesh.areas.Clear();
-            foreach (GameObject go in GameObject.Descendants(gameObject, false))
+            foreach (GameObject go in Runtime.AllActiveGameObjects())
             {
-                foreach (Component c in go.components)
+                MeshFilter mf = go.GetComponent<MeshFilter>();
+                if (mf != null && mf.sharedMesh != null && go.GetComponent<MeshRenderer>() != null)
                 {
-                    Bounds? b = c is Collider col ? col.WorldBounds() : c is MeshFilter mf && mf.sharedMesh != null ? Bounds(mf) : (Bounds?)null;
-                    if (b.HasValue)
-                    {
-                        Bounds v = b.Value;
-                        NavMesh.areas.Add((new Rect(v.min.x, v.min.z, v.size.x, v.size.z), v.max.y));
-                    }
+                    Bounds v = Bounds(mf);
+                    NavMesh.areas.Add((new Rect(v.min.x, v.min.z, v.size.x, v.size.z), v.max.y));
                 }
             }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's physics (UnityEngine), the plainest that the games need: collider
 // shapes as world boxes and spheres, trigger and collision messages from their overlap each fixed
-// step, Rigidbody velocity, raycasts, and OnMouseEnter/OnMouseExit from a ray under the mouse.
+// step, Rigidbody velocity with bodies pushed out of colliders that have none, raycasts, and
+// OnMouseEnter/OnMouseExit from a ray under the mouse.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,12 +23,13 @@ namespace UnityEngine
         internal Bounds WorldBounds()
         {
             Bounds local = LocalBounds();
-            Vector3 min = local.min, max = local.max;
-            var result = new Bounds(transform.TransformPoint(min), Vector3.zero);
-            for (int i = 0; i < 8; i++)
+            Vector3 min = local.min, max = local.max, position = transform.position, scale = transform.lossyScale;
+            Quaternion rotation = transform.rotation;
+            var result = new Bounds(position + rotation * Vector3.Scale(scale, min), Vector3.zero);
+            for (int i = 1; i < 8; i++)
             {
                 var corner = new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z);
-                result.Encapsulate(transform.TransformPoint(corner));
+                result.Encapsulate(position + rotation * Vector3.Scale(scale, corner));
             }
             return result;
         }
@@ -221,6 +223,10 @@ namespace UnityEngine
                 if (body.isKinematic) continue;
                 if (body.useGravity) body.velocity += Physics.gravity * dt;
                 body.transform.position += body.velocity * dt;
+                foreach (Collider own in body.GetComponentsInChildren<Collider>().Where(c => c.enabled && !c.isTrigger && c.attachedRigidbody == body))
+                {
+                    foreach (Collider still in Colliders().Where(c => !c.isTrigger && c.attachedRigidbody == null)) Separate(body, own.WorldBounds(), still.WorldBounds());
+                }
             }
             foreach (Rigidbody2D body in Runtime.Live<Rigidbody2D>().ToList())
             {
@@ -265,6 +271,25 @@ namespace UnityEngine
                 Send(pair.Item2, pair.Item1, "Exit");
             }
             touching = now;
+        }
+
+        /// <summary>Pushes a body out of a collider without a body along the axis of least overlap and stops it on that axis.</summary>
+        private static void Separate(Rigidbody body, Bounds a, Bounds b)
+        {
+            int axis = -1;
+            float depth = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float overlap = Math.Min(a.max[i], b.max[i]) - Math.Max(a.min[i], b.min[i]);
+                if (overlap <= 0) return;
+                if (overlap < depth) { depth = overlap; axis = i; }
+            }
+            float sign = a.center[axis] < b.center[axis] ? -1f : 1f;
+            Vector3 position = body.transform.position, velocity = body.velocity;
+            position[axis] += sign * depth;
+            if (velocity[axis] * sign < 0) velocity[axis] = 0;
+            body.transform.position = position;
+            body.velocity = velocity;
         }
 
         private static void Send(Component self, Component other, string phase)
