@@ -130,6 +130,7 @@ namespace Host
         /// <summary>Clicks the active button whose label or object name is the text, the newest first.</summary>
         public void Click(string text)
         {
+            Engine.RunStarts();
             Button button = Active<Button>().LastOrDefault(b => Matches(b, text));
             if (button == null)
             {
@@ -162,6 +163,7 @@ namespace Host
         /// <summary>Sets the dropdown, toggle or slider named name.</summary>
         public void Choose(string name, float value)
         {
+            Engine.RunStarts();
             Selectable control = Active<Selectable>().LastOrDefault(s => (s is TMP_Dropdown || s is Toggle || s is Slider) && Matches(s, name));
             switch (control)
             {

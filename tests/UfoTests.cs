@@ -52,8 +52,6 @@ namespace Tests
         public void PracticeRunCatchesWantedHumanCountsWrongOneAndEndsWithTheTimer()
         {
             using var game = TestGame.FirstStart();
-            if (Build.Get<GameObject>(PersistenceManager.Instance, "achievementsList") == null)
-                Build.Set(PersistenceManager.Instance, "achievementsList", Build.Prefab(() => Build.Add<ShowAchievementsMenu>(Build.Go("AchievementsList")).gameObject));
             UfoGameManager manager = Start(game, new UfoRunData { IsAdaptivityEnabled = true });
             GameObject wanted = manager.WantedHuman;
             Assert.Same(wanted.transform, ((AdaptivityHuman)VallelioAdaptivityManager.Instance.CurrentItem(AbilityType.Ufo)).Reference);

@@ -94,6 +94,9 @@ namespace UnityEngine.StandIn
             button.Press();
         }
 
+        /// <summary>What the next frame does first: Start for the objects made or enabled since the last one.</summary>
+        public static void RunStarts() => Runtime.RunStarts();
+
         public static void Toggle(Toggle toggle) { Runtime.RunStarts(); toggle.Submit(); }
         public static void Type(TMP_InputField field, string text) { Runtime.RunStarts(); field.Type(text); }
 
