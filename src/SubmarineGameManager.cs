@@ -958,7 +958,7 @@ public class SubmarineGameManager : MonoBehaviour
         // result.
         denyItem = forceXgteZero ? nextItem.ItemXCoord <= 0 : nextItem.ItemXCoord >= 0;
         denyItem = forceYgteZero ? denyItem || nextItem.ItemYCoord <= 0 : denyItem || nextItem.ItemYCoord >= 0;
-        denyItem = forceZgteZero ? denyItem || nextItem.ItemZCoord <= 0 : denyItem || nextItem.ItemZCoord >= 0;
+        denyItem = this.AxisType != AxisType.XYZ ? denyItem : forceZgteZero ? denyItem || nextItem.ItemZCoord <= 0 : denyItem || nextItem.ItemZCoord >= 0;
         return denyItem;
     }
 
