@@ -33,12 +33,12 @@ namespace Tests
             foreach (var (distance, plus, minus) in axes) game.Host.Hold(distance > 0 ? plus : minus, Mathf.Abs(distance) / 3f);
         }
 
-        /// <summary>A first start, then the scene with the run data as the menus hand it over; M mutes the sonification, which the tests do not hear.</summary>
+        /// <summary>A first start, then the scene with the run data as the menus hand it over.</summary>
         private static TestGame Start(BaseRunData run, string scene)
         {
             TestGame game = TestGame.FirstStart();
             game.Play(run, scene);
-            game.Run("key M");
+            game.Host.Frames(1);
             return game;
         }
 

@@ -19,31 +19,10 @@ namespace Tests
     /// </summary>
     public class SubmarineTests
     {
-        /// <summary>
-        /// A first start, with no adaptivity session left open by an earlier test (the manager lives
-        /// as long as the process). While the achievements list (read on each adaptive win) and the
-        /// difficulty select (opened by the level select) are not built, empty ones stand in.
-        /// </summary>
-        private static TestGame FirstStart()
-        {
-            var game = TestGame.FirstStart();
-            Build.Get<Dictionary<AbilityType, EstimationSession>>(VallelioAdaptivityManager.Instance, "estimationSessions").Clear();
-            if (Views.Make("AchievementsList") == null)
-            {
-                Build.Set(PersistenceManager.Instance, "achievementsList", Build.Prefab(() => Build.Add<ShowAchievementsMenu>(Build.Go("AchievementsList")).gameObject));
-            }
-            if (Views.Make("DifficultySelectView") == null)
-            {
-                Build.Set(MainMenuManager.Instance, "difficultySelectView", Build.Prefab(() => Views.Screen<Menu>("DifficultySelectView", null).root));
-            }
-            return game;
-        }
-
         private static TestGame Start(SubmarineGameRunData runData, string scene = "Game1")
         {
-            TestGame game = FirstStart();
+            TestGame game = TestGame.FirstStart();
             game.Play(runData, scene);
-            game.Run("key M");
             return game;
         }
 
@@ -178,7 +157,7 @@ namespace Tests
         [Fact]
         public void LevelSelectListsThePresetLevelThatPlaysWithItsObstacleAndScoresUnderItsName()
         {
-            using TestGame game = FirstStart();
+            using TestGame game = TestGame.FirstStart();
             GameManager.Instance.RunDataToLoad = new SubmarineGameRunData { IsAdaptivityEnabled = true };
             game.Host.Active<MainMenu>().Single().ChangeMenu((int)MenuType.LevelSelectView);
             game.Host.Frames(1);
@@ -192,7 +171,6 @@ namespace Tests
             BaseRunData runData = GameManager.Instance.RunDataToLoad;
             Assert.Equal("Prefabs/Levels/2D/Level1", runData.LevelPath);
             game.Play(runData, "Game1");
-            game.Run("key M");
             game.Host.Hold(KeyCode.S, 49 / 60f);
             game.Host.Frames(2);
             Assert.Equal("(0.00, 0.00, 0.00)", Player.position.ToString());

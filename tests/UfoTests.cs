@@ -11,11 +11,10 @@ namespace Tests
 {
     public class UfoTests
     {
-        /// <summary>Starts the UFO game with run data as the menus hand it over; the sound is muted (M) to keep the run short.</summary>
+        /// <summary>Starts the UFO game with run data as the menus hand it over.</summary>
         private static UfoGameManager Start(TestGame game, UfoRunData runData)
         {
             game.Play(runData, "Game100");
-            game.Host.Key(KeyCode.M);
             return UfoGameManager.Instance;
         }
 
