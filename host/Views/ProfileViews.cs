@@ -40,18 +40,6 @@ namespace Host
             return root;
         });
 
-        public static GameObject EditProfileView() => Prefab(() =>
-        {
-            var (root, menu) = Screen<EditProfileMenu>("EditProfileView", "##editProfileMenu_Title");
-            BackArrow(root.transform);
-            TMP_InputField input = Input(root.transform, "ProfileName", 20);
-            UnityEngine.StandIn.Engine.Listen(input.onEndEdit, menu, "OnEndEdit");
-            Set(menu, "inputField", input);
-            TextMeshProUGUI warning = Text(root.transform, "", "Warning");
-            warning.color = new Color(0, 0, 0, 0);
-            Set(menu, "warning", warning);
-            Button(root.transform, "##standard_Confirm", menu, "ConfirmEdit");
-            return root;
-        });
+        public static GameObject EditProfileView() => NameScreen<EditProfileMenu>("EditProfileView", "##editProfileMenu_Title", "##standard_Confirm", "ConfirmEdit");
     }
 }

@@ -70,9 +70,12 @@ namespace Host
             return root;
         });
 
-        public static GameObject AddProfileView() => Prefab(() =>
+        public static GameObject AddProfileView() => NameScreen<AddProfileMenu>("AddProfileView", "##addProfileMenu_Title", "##addProfileMenu_Create", "AddProfile");
+
+        /// <summary>A profile name screen: the name field that checks the name when the edit ends, its hidden warning and the confirm button.</summary>
+        public static GameObject NameScreen<T>(string name, string title, string confirm, string method) where T : Menu => Prefab(() =>
         {
-            var (root, menu) = Screen<AddProfileMenu>("AddProfileView", "##addProfileMenu_Title");
+            var (root, menu) = Screen<T>(name, title);
             BackArrow(root.transform);
             TMP_InputField input = Input(root.transform, "ProfileName", 20);
             UnityEngine.StandIn.Engine.Listen(input.onEndEdit, menu, "OnEndEdit");
@@ -80,7 +83,7 @@ namespace Host
             TextMeshProUGUI warning = Text(root.transform, "", "Warning");
             warning.color = new Color(0, 0, 0, 0);
             Set(menu, "warning", warning);
-            Button(root.transform, "##addProfileMenu_Create", menu, "AddProfile");
+            Button(root.transform, confirm, menu, method);
             return root;
         });
 
