@@ -47,9 +47,9 @@ public class HighScoreMenu : Menu
             GameObject setPositionButton = Instantiate(nonScalingButton);
             highScoreButtons.Add(setPositionButton);
             setPositionButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = gameMode.Key.GameModeName;
-            // The mode button goes straight to difficulties with "Level" as the level name, so
-            // only runs whose level is named exactly that are listed, not every level.
-            setPositionButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, "Level", gameMode.Key.GameModeNumber));
+            // The mode button goes straight to difficulties with no level name, so runs of every
+            // level are listed together.
+            setPositionButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, null, gameMode.Key.GameModeNumber));
             setPositionButton.transform.SetParent(highScoreMenuContent.transform, false);
         }
     }
@@ -136,9 +136,9 @@ public class HighScoreMenu : Menu
         bool isAscending = false;
         foreach (var profile in persistence.Profiles)
         {
-            // Filters the whole results list without matching the profile, so every profile gets
-            // the same best run, along with that profile's own name.
-            var currentProfileData = from x in results
+            // Only this profile's own runs are filtered, so each profile gets its own best run
+            // under its name.
+            var currentProfileData = from x in profile.Value.Results
                                      where x.GameModeNumber == gameMode && x.AxisType == axisType && x.IsCanceledGame == false
                                      select x;
             if (level != null)
