@@ -24,11 +24,10 @@ public abstract class BaseRunData
     [SerializeField]
     private int scoreToReach;
     /// <summary>
-    /// "Level" is the name the high score menu lists runs under; the submarine replaces it with the
-    /// name of the level it played.
+    /// Name of the played level, set by the submarine; null compares runs of every level.
     /// </summary>
     [SerializeField]
-    private string levelName = "Level";
+    private string levelName;
     /// <summary>
     /// Resources path of the chosen submarine level; null plays a random level.
     /// </summary>

@@ -83,13 +83,15 @@ namespace Tests
             using TestGame game = TestGame.FirstStart();
             foreach (int id in Ids.Take(14)) PersistenceManager.Instance.AddCompletedLevel(id);
             Assert.Contains("Submarine | All three axes (3D)\nGoal\nReach the target", game.Run("click Campaign", "click node 120", "frames 1", "screen"));
-            GameManager.Instance.RunDataToLoad.OnCampaignLevelCompleted(); // the submarine's win
-            Assert.Equal(Map(Ids), States(game));
-
-            string screen = game.Run("click Close", "click <", "click Campaign", "screen");
+            game.Run("click Play");
+            while (game.Host.Active<Button>().Any(b => b.name == "Next" && b.interactable)) game.Run("click Next");
+            game.Run("click Start", "wait 2.5");
+            Assert.Equal("3D-Game1", Engine.ActiveScene);
+            SubmarineTests.ReachAll(game, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S), (KeyCode.E, KeyCode.Q));
+            string screen = game.Run("click Back to campaign", "wait 2.5", "screen");
             Assert.Contains("Achievement unlocked!\nCampaign complete", screen);
             Assert.True(PersistenceManager.Instance.IsAchievementUnlocked(0));
-            Assert.StartsWith("130:Completed 0:Completed", States(game));
+            Assert.Equal("130:Completed " + Map(Ids), States(game));
             Assert.Contains("Congratulations!\nYou have completed the campaign.", game.Run("frames 1", "screen"));
             Assert.DoesNotContain("Congratulations!", game.Run("click Close", "click <", "click Campaign", "frames 2", "screen"));
         }

@@ -54,7 +54,7 @@ namespace Tests
             Assert.Contains((i + 1) + "/" + checkpoints.Length, game.Screen());
         }
 
-        private static void ReachAll(TestGame game, params (KeyCode, KeyCode)[] keys)
+        internal static void ReachAll(TestGame game, params (KeyCode, KeyCode)[] keys)
         {
             for (int i = 0; i < Checkpoints(game).Length; i++) Reach(game, i, keys);
         }
