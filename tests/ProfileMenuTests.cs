@@ -76,9 +76,9 @@ namespace Tests
         public void AchievementsScreenListsEveryAchievementWithLockedOnesDimmed()
         {
             using TestGame game = TestGame.FirstStart();
-            PersistenceManager.Instance.CheckAchievementsForGame(AchievementType.Pinata, 5);
+            PersistenceManager.Instance.CheckAchievementsForGame(AchievementType.Pinata, 500);
             string popup = game.Run("frames 1", "screen");
-            Assert.Contains("Achievement unlocked!\nPinata: Novice\nReach 3 points in Pinata.\nPinata: Beginner", popup);
+            Assert.Contains("Achievement unlocked!\nPinata: Novice\nReach 300 points in Pinata.\nPinata: Beginner", popup);
             Assert.DoesNotContain("Pinata: Advanced", popup);
             Assert.DoesNotContain("Achievement unlocked!", game.Run("wait 6", "screen"));
 

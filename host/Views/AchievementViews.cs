@@ -15,8 +15,8 @@ namespace Host
         private static readonly (AchievementType type, float[] scores)[] achievementScores =
         {
             (AchievementType.Dart, new float[] { 3, 5, 8, 10 }),
-            (AchievementType.Pinata, new float[] { 3, 5, 8, 10 }),
-            (AchievementType.Shell, new float[] { 3, 5, 8, 10 }),
+            (AchievementType.Pinata, new float[] { 300, 500, 700, 900 }),
+            (AchievementType.Shell, new float[] { 100, 200, 400, 600 }),
             (AchievementType.Submarine, new float[] { -300, -240, -180, -120 }),
             (AchievementType.Ufo, new float[] { 1, 3, 5, 8 }),
         };

@@ -75,7 +75,6 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
-        public float stoppingDistance;
         public bool updateRotation = true;
         [NonSerialized] private bool hasPath;
         [NonSerialized] private Vector3 target;
@@ -83,7 +82,6 @@ namespace UnityEngine.AI
 
         public bool isStopped { get; set; }
         public bool pathPending => false;
-        public bool hasPathValue => hasPath;
         public Vector3 velocity { get => velocityValue; set => velocityValue = value; }
         public float remainingDistance => hasPath ? Vector3.Distance(Flat(transform.position), Flat(target)) : 0f;
 

@@ -37,7 +37,6 @@ namespace UnityEngine
         [NonSerialized] private float timeInState;
         [NonSerialized] private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         [NonSerialized] private readonly HashSet<string> triggers = new HashSet<string>();
-        [NonSerialized] private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         [NonSerialized] private static readonly Dictionary<int, string> hashes = new Dictionary<int, string>();
 
         public static int StringToHash(string name)
@@ -69,9 +68,6 @@ namespace UnityEngine
 
         public void SetBool(int id, bool value) => SetBool(Name(id), value);
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public bool GetBool(int id) => GetBool(Name(id));
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
 
         public void SetTrigger(string name)
         {

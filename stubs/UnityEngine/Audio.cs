@@ -13,11 +13,7 @@ namespace UnityEngine
     {
         public int samples = 48000;
         public int frequency = 48000;
-        public int channels = 1;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
     }
 
     [Serializable]
@@ -29,7 +25,6 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
-        public float spatialBlend;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         [NonSerialized] private double playingUntil = -1;
 
@@ -41,20 +36,12 @@ namespace UnityEngine
             playingUntil = Time.unscaledTime + clip.length / Math.Max(0.01f, Math.Abs(pitch));
         }
 
-        public void PlayOneShot(AudioClip oneShot) { }
         public void Stop() => playingUntil = -1;
-        public void Pause() => playingUntil = -1;
 
         private void OnEnable()
         {
             if (playOnAwake) Play();
         }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public static class AudioSettings

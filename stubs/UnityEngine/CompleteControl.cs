@@ -42,12 +42,6 @@ public static class hInput
         public KeyCode[] Keys = new KeyCode[4];
         public ControllerKey ControllerKey;
         public bool Inverted;
-
-        public Binding Copy() => new Binding
-        {
-            UniqueName = UniqueName, Action = Action, IsMouseAxis = IsMouseAxis, IsController = IsController,
-            Keys = (KeyCode[])Keys.Clone(), ControllerKey = ControllerKey, Inverted = Inverted,
-        };
     }
 
     private static List<Binding> bindings;
@@ -123,8 +117,6 @@ public static class hInput
 
     public static bool GetButtonDown(string name) => !BlockInput && Of(name).Any(b => b.Keys.Any(k => k != KeyCode.None && Input.GetKeyDown(k)));
 
-    public static bool GetButtonUp(string name) => !BlockInput && Of(name).Any(b => b.Keys.Any(k => k != KeyCode.None && Input.GetKeyUp(k)));
-
     public static bool IsControllerConnected() => false;
 
     public static KeyCode DetailsFromKey(string name, KeyTarget target) => Named(name).Keys[(int)target];
@@ -148,12 +140,6 @@ public static class hInput
     internal static void Rebind(string name, KeyTarget target, KeyCode key)
     {
         Named(name).Keys[(int)target] = key;
-        hManager.Save();
-    }
-
-    internal static void Rebind(string name, ControllerKey key)
-    {
-        Named(name).ControllerKey = key;
         hManager.Save();
     }
 }

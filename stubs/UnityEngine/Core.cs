@@ -58,20 +58,15 @@ namespace UnityEngine
             Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Cloner.Instantiate(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Cloner.Instantiate(original, parent, false, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj) => Runtime.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Runtime.ScheduleDestroy(obj, t);
 
         public static void DontDestroyOnLoad(Object target) => Runtime.DontDestroyOnLoad(target);
 
@@ -327,15 +322,11 @@ namespace UnityEngine
         }
 
         public bool CompareTag(string tag) => go.CompareTag(tag);
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
-        public T[] GetComponents<T>() => go.components.OfType<T>().ToArray();
     }
 
     public class Behaviour : Component
@@ -368,10 +359,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutine(this, routine, null);
 
         public void StopCoroutine(IEnumerator routine) => Runtime.StopCoroutine(this, null, routine);
-
-        public void StopAllCoroutines() => Runtime.StopAllCoroutines(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -406,12 +393,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
         public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value.Normalized(); }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
-
-        public Vector3 localEulerAngles
-        {
-            get => localRotationValue.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
 
         public Vector3 position
         {
@@ -473,16 +454,6 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => parentTransform == null ? go.scene?.roots.IndexOf(go) ?? 0 : parentTransform.children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Math.Max(0, Math.Min(index, parentTransform.children.Count)), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
         public Transform Find(string n)
         {
             Transform t = this;
@@ -536,16 +507,12 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 local = Quaternion.Inverse(rotation) * (p - position);
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
@@ -556,12 +523,7 @@ namespace UnityEngine
         /// <summary>In the object's own axes, as Unity's default.</summary>
         public void Translate(Vector3 translation) => position += rotation * translation;
 
-        public void Translate(Vector3 translation, Space relativeTo) =>
-            position += relativeTo == Space.World ? translation : rotation * translation;
-
         public void Rotate(Vector3 eulers) => localRotation = localRotationValue * Quaternion.Euler(eulers);
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotationValue * Quaternion.AngleAxis(angle, axis);
 
@@ -582,8 +544,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
-
-    public enum Space { World = 0, Self = 1 }
 
     public class RectTransform : Transform
     {

@@ -69,8 +69,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
-        public void RemoveListener(UnityAction call) => listeners?.Remove(call);
-        public void RemoveAllListeners() => listeners?.Clear();
 
         public void Invoke()
         {
@@ -85,8 +83,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => (listeners ??= new List<UnityAction<T0>>()).Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners?.Remove(call);
-        public void RemoveAllListeners() => listeners?.Clear();
 
         public void Invoke(T0 arg0)
         {

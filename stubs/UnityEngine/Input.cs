@@ -177,22 +177,16 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
         internal static Vector3 mouse = new Vector3(960, 540, 0);
         internal static Vector3 mouseDeltaValue;
         internal static Vector2 scroll;
 
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta => scroll;
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => pressed.Count > 0;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => released.Contains(key);
-        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => pressed.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => released.Contains(KeyCode.Mouse0 + button);
 
         internal static void Press(KeyCode key)
         {
@@ -201,7 +195,7 @@ namespace UnityEngine
 
         internal static void Release(KeyCode key)
         {
-            if (held.Remove(key)) released.Add(key);
+            held.Remove(key);
         }
 
         internal static void MoveMouse(Vector3 position)
@@ -213,7 +207,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             pressed.Clear();
-            released.Clear();
             mouseDeltaValue = Vector3.zero;
             scroll = Vector2.zero;
         }

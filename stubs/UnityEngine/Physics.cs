@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds => WorldBounds();
 
         internal virtual Bounds LocalBounds() => new Bounds(Vector3.zero, Vector3.one);
 
@@ -67,7 +66,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds();
     }
 
@@ -104,22 +102,14 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
-        public float drag;
-
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void AddForce(Vector3 force) => velocity += force / Math.Max(mass, 1e-4f) * Time.fixedDeltaTime;
     }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public bool isKinematic;
-        public float gravityScale;
     }
 
     public struct ContactPoint
@@ -132,9 +122,7 @@ namespace UnityEngine
     {
         internal Collider other;
         internal ContactPoint[] contactPoints;
-        public Collider collider => other;
         public Transform transform => other.transform;
-        public GameObject gameObject => other.gameObject;
         public ContactPoint[] contacts => contactPoints;
     }
 
@@ -154,12 +142,6 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
             Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {

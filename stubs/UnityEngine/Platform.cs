@@ -10,11 +10,11 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { LinuxPlayer = 13 }
 
-    public enum SystemLanguage { English = 10, German = 15, Unknown = 42 }
+    public enum SystemLanguage { English = 10, German = 15 }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -56,12 +56,8 @@ namespace UnityEngine
         public static bool isDebugBuild => developmentBuild;
 
         public static void Log(object message) { if (logger.logEnabled) Runtime.log(message?.ToString()); }
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) { if (logger.logEnabled) Runtime.log("Warning: " + message); }
-        public static void LogError(object message) { if (logger.logEnabled) Runtime.log("Error: " + message); }
-        public static void LogException(Exception exception) => Runtime.ReportException(exception);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
@@ -79,7 +75,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen => fullScreenMode != FullScreenMode.Windowed;
 
         public static Resolution[] resolutions => new[]
         {
@@ -117,7 +112,6 @@ namespace UnityEngine
         public static int vSyncCount { get; set; }
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) => level = Math.Max(0, Math.Min(index, names.Length - 1));
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
         internal static void Reset() { level = 3; vSyncCount = 0; }
     }
 
@@ -129,7 +123,7 @@ namespace UnityEngine
         public static string graphicsDeviceName => "Null Device";
     }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
 
     public static class Cursor
     {
@@ -159,9 +153,7 @@ namespace UnityEngine
         }
 
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out string v) ? v : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
         public static void SetString(string key, string value) => Values[key] = value;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void Save()
         {
@@ -215,8 +207,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) => Get(Normalize(path));
-
-        public static Object Load(string path, Type systemTypeInstance) => Convert(Load(path), systemTypeInstance);
 
         public static T Load<T>(string path) where T : Object => (T)Convert(Load(path), typeof(T));
 
@@ -340,9 +330,6 @@ namespace UnityEngine
     public sealed class SelectionBaseAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
@@ -361,7 +348,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly List<string> layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public int value;
         public static int NameToLayer(string layerName)
         {
             int index = layers.IndexOf(layerName);
@@ -369,9 +355,6 @@ namespace UnityEngine
             layers.Add(layerName);
             return layers.Count - 1;
         }
-        public static int GetMask(params string[] layerNames) => layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 }
 

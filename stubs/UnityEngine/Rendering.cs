@@ -12,18 +12,13 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
-        public float depth;
 
         public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => Runtime.Live<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
-
-        public static Camera[] allCameras => Runtime.Live<Camera>().ToArray();
 
         private Vector3 CameraSpace(Vector3 screen)
         {
@@ -70,34 +65,16 @@ namespace UnityEngine
         private Vector3 dir;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
         public Vector3 direction { get => dir; set => dir = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + dir * distance;
     }
-
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     [Serializable]
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
         public Camera worldCamera;
         public bool overrideSorting;
         public int sortingOrder;
 
         public static void ForceUpdateCanvases() { }
-    }
-
-    [Serializable]
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-    }
-
-    [Serializable]
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     [Serializable]
@@ -117,26 +94,14 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture;
-        public Rect rect;
     }
 
     [Serializable]
     public class Material : Object
     {
-        public Color color = Color.white;
         public Vector2 mainTextureOffset;
-        public Shader shader;
-        public Texture mainTexture;
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
-        {
-            color = source.color;
-            mainTextureOffset = source.mainTextureOffset;
-            shader = source.shader;
-            name = source.name;
-        }
     }
 
     [Serializable]
@@ -145,15 +110,6 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public int[] triangles = new int[0];
         public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-
-        public void RecalculateNormals() { }
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) return;
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
     }
 
     [Serializable]
@@ -170,7 +126,6 @@ namespace UnityEngine
         public Material[] sharedMaterials = new Material[0];
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -195,12 +150,6 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
 
     [Serializable]
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh;
-    }
-
-    [Serializable]
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
@@ -222,22 +171,15 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
     }
-
-    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 
     [Serializable]
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public float range = 10f;
-        public float spotAngle = 30f;
-        public Color color = Color.white;
-        public LightType type = LightType.Point;
     }
 
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemStopBehavior { StopEmitting = 1 }
 
     [Serializable]
     public class ParticleSystem : Component
@@ -246,15 +188,12 @@ namespace UnityEngine
         public int emittedCount;
 
         public bool isEmitting => emitting;
-        public bool isPlaying => emitting;
 
         public void Play() => emitting = true;
-        public void Play(bool withChildren) => Play();
         public void Stop() => emitting = false;
         public void Stop(bool withChildren) => Stop();
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop();
         public void Emit(int count) => emittedCount += count;
-        public void Clear() { }
     }
 
     [Serializable]
@@ -305,8 +244,6 @@ namespace UnityEngine
         public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     public static class RenderSettings

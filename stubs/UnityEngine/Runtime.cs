@@ -11,9 +11,7 @@ namespace UnityEngine
 {
     internal sealed class SceneData
     {
-        private static int nextHandle = 1;
         public readonly string name;
-        public readonly int handle = nextHandle++;
         public readonly List<GameObject> roots = new List<GameObject>();
         public SceneData(string name) { this.name = name; }
     }
@@ -602,20 +600,6 @@ namespace UnityEngine
         public override bool keepWaiting => Time.realtimeSinceStartup < until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal float progressValue;
@@ -623,7 +607,6 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
         public bool isDone => doneValue;
         public float progress => progressValue;
-        public int priority { get; set; }
 
         internal void Complete()
         {
@@ -644,7 +627,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => Runtime.inFixedUpdate ? fixedDeltaTime : deltaTimeValue;
-        public static float fixedTime => time;
 
         internal static void Reset()
         {

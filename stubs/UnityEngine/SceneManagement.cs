@@ -9,9 +9,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name ?? "";
-        public int handle => data?.handle ?? 0;
-        public bool isLoaded => data != null && data == Runtime.activeScene;
-        public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
     }
 
     public static class SceneManager

@@ -39,7 +39,6 @@ namespace UnityEngine.StandIn
         public static Action<string> Log { set => Runtime.log = value; }
         public static Action<string> OpenUrl { set => Application.openUrl = value; }
         public static event Action<string> SceneLoaded { add => Runtime.SceneLoaded += value; remove => Runtime.SceneLoaded -= value; }
-        public static SystemLanguage SystemLanguage { set => Application.systemLanguage = value; }
 
         public static void RegisterScene(string name, Action build) => Runtime.sceneBuilders[name] = build;
 
@@ -81,7 +80,6 @@ namespace UnityEngine.StandIn
         public static void Press(KeyCode key) => Input.Press(key);
         public static void Release(KeyCode key) => Input.Release(key);
         public static void MoveMouse(Vector2 position) => Input.MoveMouse(position);
-        public static void Scroll(Vector2 delta) => Input.scroll = delta;
 
         /// <summary>
         /// A pointer click: it selects the button, as UGUI does, then presses it. Input reaches the UI

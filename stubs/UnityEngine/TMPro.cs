@@ -9,28 +9,14 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft = 257, Center = 514, Left = 513, Right = 516 }
-
     public class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
-        public float fontSize = 36f;
-        public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-
-        public float alpha
-        {
-            get => color.a;
-            set { Color c = color; c.a = value; color = c; }
-        }
-
-        public void SetText(string sourceText) => text = sourceText;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-
-    public class TextMeshPro : TMP_Text { }
 
     public class TMP_Dropdown : Selectable
     {
@@ -38,11 +24,9 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
             public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
 
         [Serializable]
@@ -76,8 +60,6 @@ namespace TMPro
             set => Set(value, true);
         }
 
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
         private void Set(int input, bool notify)
         {
             int clamped = Mathf.Clamp(input, 0, Math.Max(0, options.Count - 1));
@@ -90,12 +72,6 @@ namespace TMPro
         public void AddOptions(List<string> options)
         {
             this.options.AddRange(options.Select(o => new OptionData(o)));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
             RefreshShownValue();
         }
 
@@ -127,20 +103,12 @@ namespace TMPro
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
 
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField] private string m_Text = "";
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         public TMP_Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
 
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public string text
         {
@@ -152,7 +120,6 @@ namespace TMPro
                 if (m_Text == limited) return;
                 m_Text = limited;
                 if (textComponent != null) textComponent.text = limited;
-                m_OnValueChanged.Invoke(limited);
             }
         }
 

@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class EventSystem : UIBehaviour
@@ -123,19 +122,17 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Simple = 0, Filled = 3 }
 
         [SerializeField] private Sprite m_Sprite;
         public float fillAmount = 1f;
         public Type type;
-        public bool preserveAspect;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
     }
@@ -149,13 +146,11 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3, Explicit = 4 }
 
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
@@ -187,7 +182,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
 
         /// <summary>What Return or Space does while this is selected; for a button, a click.</summary>
         internal virtual void Submit() { }
@@ -234,7 +228,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
-        public Graphic graphic;
 
         public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
@@ -248,8 +241,6 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(value);
             }
         }
-
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
 
         internal override void Submit()
         {
@@ -271,21 +262,12 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set => m_WholeNumbers = value; }
 
         public float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
 
         private void Set(float input, bool notify)
         {
@@ -299,14 +281,7 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
-
         [SerializeField] private float m_Value;
-        [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
-        public float size = 0.2f;
-
-        public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public float value
         {
@@ -316,7 +291,6 @@ namespace UnityEngine.UI
                 float clamped = Mathf.Clamp01(value);
                 if (m_Value == clamped) return;
                 m_Value = clamped;
-                m_OnValueChanged.Invoke(clamped);
             }
         }
     }
@@ -326,24 +300,12 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Content;
         public RectTransform viewport;
         public Scrollbar verticalScrollbar;
-        public Scrollbar horizontalScrollbar;
-        public Vector2 normalizedPosition;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-
-        public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
-        public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public float preferredHeight = -1;
-        public float preferredWidth = -1;
     }
 
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 }
