@@ -255,7 +255,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -265,14 +264,13 @@ namespace UnityEngine.UI
 
         public float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_Value;
             set => Set(value, true);
         }
 
         private void Set(float input, bool notify)
         {
             float clamped = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) clamped = Mathf.Round(clamped);
             if (m_Value == clamped) return;
             m_Value = clamped;
             if (notify) m_OnValueChanged.Invoke(clamped);
