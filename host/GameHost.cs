@@ -190,8 +190,7 @@ namespace Host
 
         public static string Label(Component c)
         {
-            TMP_Text text = c.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.enabled && !(t is null) && t.gameObject != null);
-            if (c is TMP_Dropdown dropdown && dropdown.captionText != null) text = dropdown.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t != dropdown.captionText) ?? text;
+            TMP_Text text = c.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.enabled && !(c is TMP_Dropdown dropdown && t == dropdown.captionText));
             string label = text != null ? Plain(text.text) : "";
             return label.Length > 0 ? label : Name(c.gameObject);
         }

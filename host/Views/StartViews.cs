@@ -97,29 +97,20 @@ namespace Host
         });
 
         /// <summary>Texts in the order Menu.cs sets them: [0] kept, [1] heading, [2] body, [3] button.</summary>
-        public static GameObject OneOptionPopup() => Prefab(() =>
-        {
-            GameObject root = Ui("OneOptionPopup");
-            Add<ConfirmationDialog>(root);
-            Text(root.transform, "!", "Icon");
-            GameObject content = Ui("Content", root.transform);
-            Text(content.transform, "", "Heading");
-            Text(content.transform, "", "Body");
-            Button(root.transform, "", name: "ConfirmButton");
-            return root;
-        });
+        public static GameObject OneOptionPopup() => Popup("OneOptionPopup", "!", "ConfirmButton");
 
         /// <summary>Texts [1] heading, [2] body, [3] cancel, [4] confirm; buttons [0] cancel (no), [1] confirm (yes).</summary>
-        public static GameObject TwoOptionsPopup() => Prefab(() =>
+        public static GameObject TwoOptionsPopup() => Popup("TwoOptionsPopup", "?", "CancelButton", "ConfirmButton");
+
+        private static GameObject Popup(string name, string icon, params string[] buttons) => Prefab(() =>
         {
-            GameObject root = Ui("TwoOptionsPopup");
+            GameObject root = Ui(name);
             Add<ConfirmationDialog>(root);
-            Text(root.transform, "?", "Icon");
+            Text(root.transform, icon, "Icon");
             GameObject content = Ui("Content", root.transform);
             Text(content.transform, "", "Heading");
             Text(content.transform, "", "Body");
-            Button(root.transform, "", name: "CancelButton");
-            Button(root.transform, "", name: "ConfirmButton");
+            foreach (string button in buttons) Button(root.transform, "", name: button);
             return root;
         });
     }

@@ -8,14 +8,10 @@ namespace AdaptivityCore
     /// </summary>
     public interface IAdaptivityStage
     {
-        string TaskId { get; set; }
-
         /// <summary>
         /// The stage's index in the pool, set by EstimationSession.SetStagePool.
         /// </summary>
         int PoolIdx { get; set; }
-
-        string Guid { get; set; }
 
         /// <summary>
         /// Generates the stage's items for the ability; null functions mean the stage's defaults.

@@ -59,16 +59,10 @@ namespace UnityEngine.AI
                 MeshFilter mf = go.GetComponent<MeshFilter>();
                 if (mf != null && mf.sharedMesh != null && go.GetComponent<MeshRenderer>() != null)
                 {
-                    Bounds v = Bounds(mf);
+                    Bounds v = Collider.WorldBounds(go.transform, mf.sharedMesh.bounds);
                     NavMesh.areas.Add((new Rect(v.min.x, v.min.z, v.size.x, v.size.z), v.max.y));
                 }
             }
-        }
-
-        private static Bounds Bounds(MeshFilter filter)
-        {
-            var box = new BoxCollider { go = filter.gameObject, center = filter.sharedMesh.bounds.center, size = filter.sharedMesh.bounds.size };
-            return box.WorldBounds();
         }
     }
 

@@ -18,10 +18,11 @@ namespace UnityEngine
 
         internal virtual Bounds LocalBounds() => new Bounds(Vector3.zero, Vector3.one);
 
-        /// <summary>The axis-aligned box around the transformed local shape.</summary>
-        internal Bounds WorldBounds()
+        internal Bounds WorldBounds() => WorldBounds(transform, LocalBounds());
+
+        /// <summary>The axis-aligned box around a local box moved into the world by the transform.</summary>
+        internal static Bounds WorldBounds(Transform transform, Bounds local)
         {
-            Bounds local = LocalBounds();
             Vector3 min = local.min, max = local.max, position = transform.position, scale = transform.lossyScale;
             Quaternion rotation = transform.rotation;
             var result = new Bounds(position + rotation * Vector3.Scale(scale, min), Vector3.zero);
@@ -75,16 +76,7 @@ namespace UnityEngine
         public Vector2 offset;
         internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.one);
 
-        internal Bounds WorldBounds()
-        {
-            Bounds local = LocalBounds();
-            Vector3 a = transform.TransformPoint(local.min), b = transform.TransformPoint(local.max);
-            var result = new Bounds(a, Vector3.zero);
-            result.Encapsulate(b);
-            result.Encapsulate(transform.TransformPoint(new Vector3(local.min.x, local.max.y, 0)));
-            result.Encapsulate(transform.TransformPoint(new Vector3(local.max.x, local.min.y, 0)));
-            return result;
-        }
+        internal Bounds WorldBounds() => Collider.WorldBounds(transform, LocalBounds());
     }
 
     public class BoxCollider2D : Collider2D
