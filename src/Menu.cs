@@ -126,19 +126,20 @@ public class Menu : MonoBehaviour
         while (dialog.Result == PopupResult.NONE)
             yield return null;
 
+        // The controls come back before the callback runs, so what the callback sets stays.
+        foreach (var item in affectedItems)
+        {
+            item.interactable = true;
+        }
         if (dialog.Result == PopupResult.NO)
             noCase.Invoke();
         else if(dialog.Result == PopupResult.YES)
             yesCase.Invoke();
 
         Destroy(canvas);
-        // Cleared before the controls come back, so a new dialog can start right after this one
+        // Cleared so a new dialog can start right after this one
         // ends.
         coroutine = null;
-        foreach (var item in affectedItems)
-        {
-            item.interactable = true;
-        }
         eventSystem.gameObject.SetActive(true);
     }
 

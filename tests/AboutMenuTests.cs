@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -12,7 +13,8 @@ namespace Tests
             string mail = game.Run("click Send feedback");
             Assert.Contains("OpenURL: mailto:feedback@project-site.example?subject=Feedback (version 1.3.0)&body=Hello,%0A%0Amy feedback:", mail);
             Assert.Contains("%0AOS: ", mail);
-            Assert.Contains("%0ARAM: 16384 MB", mail);
+            Assert.Contains($"%0ACPU: {SystemInfo.processorType}%0A", mail);
+            Assert.Contains($"%0ARAM: {SystemInfo.systemMemorySize} MB", mail);
             Assert.Contains("Made by the project team.", game.Run("click Credits", "screen"));
 
             game.Run("click <", "click <", "click Settings", "click Language", "choose Language 1", "click Speichern", "click <", "click Über");

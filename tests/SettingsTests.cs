@@ -62,6 +62,9 @@ namespace Tests
             }
             using TestGame again = new TestGame(data);
             Assert.Equal((1280, 720), (Screen.width, Screen.height));
+            string restarted = again.Run("click Settings", "click Display", "screen");
+            Assert.Contains("ScreenMode: <Fullscreen>", restarted);
+            Assert.Contains("Quality: <Medium>", restarted);
         }
 
         [Fact]
@@ -116,7 +119,7 @@ namespace Tests
 
             Assert.Contains("[x] Only via Wi-Fi", game.Run("click Permissions", "click Only via Wi-Fi", "click Cancel", "click Permissions", "screen"));
             Assert.Contains("Reset the permissions?", game.Run("click Reset to default", "screen"));
-            Assert.Contains("[ ] Send anonymous research data\n[ ] Only via Wi-Fi", game.Run("click Confirm", "screen"));
+            Assert.Contains("[ ] Send anonymous research data\n[ ] Only via Wi-Fi (disabled)", game.Run("click Confirm", "screen"));
             Assert.False(StartScene.Settings.IsDbSavingAllowed);
         }
 

@@ -74,7 +74,14 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        private static FullScreenMode mode;
+
+        /// <summary>Kept in the prefs file between starts, as the player keeps it.</summary>
+        public static FullScreenMode fullScreenMode
+        {
+            get => mode;
+            set => PlayerPrefs.Keep("ScreenMode", (int)(mode = value));
+        }
 
         public static Resolution[] resolutions => new[]
         {
@@ -94,7 +101,7 @@ namespace UnityEngine
         {
             width = 1920;
             height = 1080;
-            fullScreenMode = FullScreenMode.FullScreenWindow;
+            mode = (FullScreenMode)PlayerPrefs.Kept("ScreenMode", (int)FullScreenMode.FullScreenWindow);
         }
     }
 
@@ -111,15 +118,18 @@ namespace UnityEngine
         public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int vSyncCount { get; set; }
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = Math.Max(0, Math.Min(index, names.Length - 1));
-        internal static void Reset() { level = 3; vSyncCount = 0; }
+        public static void SetQualityLevel(int index) => PlayerPrefs.Keep("QualityLevel", level = Math.Max(0, Math.Min(index, names.Length - 1)));
+        internal static void Reset() { level = PlayerPrefs.Kept("QualityLevel", 3); vSyncCount = 0; }
     }
 
     public static class SystemInfo
     {
         public static string operatingSystem => Environment.OSVersion.ToString();
-        public static string processorType => Environment.ProcessorCount + " core processor";
-        public static int systemMemorySize => 16384;
+        /// <summary>The processor's name where the system tells it (/proc/cpuinfo), else its core count.</summary>
+        public static string processorType => (File.Exists("/proc/cpuinfo") ? File.ReadLines("/proc/cpuinfo")
+            .Where(l => l.StartsWith("model name")).Select(l => l.Substring(l.IndexOf(':') + 1).Trim()).FirstOrDefault() : null)
+            ?? Environment.ProcessorCount + " core processor";
+        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
         public static string graphicsDeviceName => "Null Device";
     }
 
@@ -162,6 +172,15 @@ namespace UnityEngine
         }
 
         internal static void Reset() => values = null;
+
+        /// <summary>The engine's own settings, written at once as the player writes them.</summary>
+        internal static void Keep(string key, int value)
+        {
+            SetString(key, value.ToString());
+            Save();
+        }
+
+        internal static int Kept(string key, int defaultValue) => int.Parse(GetString(key, defaultValue.ToString()));
     }
 
     /// <summary>A registry that the host fills; paths are case-insensitive and take / or \.</summary>

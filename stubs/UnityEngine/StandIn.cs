@@ -20,8 +20,6 @@ namespace UnityEngine.StandIn
             Runtime.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
-            Screen.Reset();
-            QualitySettings.Reset();
             Input.Reset();
             EventSystem.Reset();
             SceneManager.Reset();
@@ -33,6 +31,8 @@ namespace UnityEngine.StandIn
             Debug.unityLogger.logEnabled = true;
             Debug.developmentBuild = development;
             Application.persistentDataPath = dataPath;
+            Screen.Reset();
+            QualitySettings.Reset();
             Random.InitState(seed);
         }
 
