@@ -47,6 +47,7 @@ namespace Host
             Engine.OpenUrl = url => output.WriteLine("OpenURL: " + url);
             Engine.SceneLoaded += name => output.WriteLine("== scene " + name);
             Engine.RecordAudio = recordAudio;
+            Engine.InputSettings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "InputSettings.xml"));
             Scenes.Register();
             Engine.LoadScene("Start");
             Frames(1);
@@ -86,7 +87,7 @@ namespace Host
                     int split = argument.LastIndexOf(' ');
                     Choose(argument.Substring(0, split), float.Parse(argument.Substring(split + 1), CultureInfo.InvariantCulture));
                     break;
-                case "key": Key(Parse(argument)); break;
+                case "key": Key(argument.Split('+').Select(Parse).ToArray()); break;
                 case "hold":
                     string[] parts = argument.Split(' ');
                     Hold(Parse(parts[0]), float.Parse(parts[1], CultureInfo.InvariantCulture));
@@ -105,11 +106,12 @@ namespace Host
 
         // ------------------------------------------------------------------ input
 
-        public void Key(KeyCode key)
+        /// <summary>Presses the keys together for one frame.</summary>
+        public void Key(params KeyCode[] keys)
         {
-            Engine.Press(key);
+            foreach (KeyCode key in keys) Engine.Press(key);
             Frames(1);
-            Engine.Release(key);
+            foreach (KeyCode key in keys) Engine.Release(key);
         }
 
         public void Hold(KeyCode key, float seconds)

@@ -48,7 +48,10 @@ public class Mode2Manager3D : Mode2Manager
 
     protected override void PrepareNextRound(float fixedCube)
     {
-        if (RunData.IsAdaptivityEnabled) VallelioAdaptivityManager.Instance.NextItem(AbilityType.DISTANCE);
+        if (RunData.IsAdaptivityEnabled)
+        {
+            VallelioAdaptivityManager.Instance.NextItem(AbilityType.DISTANCE);
+        }
         CheckIncreasedDifficulty();
 
         if (CurrentCube != null)

@@ -23,7 +23,8 @@ public class TransitionManager : MonoBehaviour
         // Input and UI navigation are blocked until this object is destroyed by the scene change.
         EventSystem.current.sendNavigationEvents = false;
         hInput.BlockInput = true;
-        Instantiate(loadingObject).SetActive(true);
+        Instantiate(loadingObject);
+        loadingObject.SetActive(true);
         currentlyLoadingScene = StartCoroutine((LoadNewSceneAsynchronosly(newScenePath, useMinimumTime))) != null;
     }
     private IEnumerator LoadNewSceneAsynchronosly(string newScenePath, bool useMinimumTime)

@@ -212,10 +212,8 @@ namespace Tests
         {
             using var game = TestGame.FirstStart(development: development);
             game.Play(new PinataRunData { IsAdaptivityEnabled = true }, "Game5");
-            UnityEngine.StandIn.Engine.Press(UnityEngine.KeyCode.LeftAlt);
-            string shown = game.Run("key G", "screen");
-            string hidden = game.Run("key G", "screen");
-            UnityEngine.StandIn.Engine.Release(UnityEngine.KeyCode.LeftAlt);
+            string shown = game.Run("key LeftAlt+G", "screen");
+            string hidden = game.Run("key LeftAlt+G", "screen");
             Assert.Equal(development, shown.Contains("Difficulties ("));
             Assert.DoesNotContain("Difficulties (", hidden);
             Assert.Equal(development, UnityEngine.GameObject.Find("IngameMenu").transform.Find("Graph(Clone)") != null);

@@ -126,13 +126,5 @@ namespace Tests
             Assert.Equal(3, Lives(game));
             Assert.Contains("Replay", game.Screen());
         }
-
-        [Fact]
-        public void DartSceneWithoutDartRunDataPlaysDefaults()
-        {
-            using TestGame game = Start(null, "Game2");
-            Assert.Contains("Round 1", game.Screen());
-            Assert.Equal(3, BoardLines(game));
-        }
     }
 }

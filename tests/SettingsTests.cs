@@ -82,29 +82,38 @@ namespace Tests
         [Fact]
         public void ControlsRebindInvertResetCancelAndNavigationTogglesAreSaved()
         {
-            using TestGame game = TestGame.FirstStart();
-            string bindings = Path.Combine(game.Data, "KeyBindings.xml");
-            string screen = game.Run("click Settings", "click Controls", "screen");
-            Assert.Contains("Confirm\n[Return]\n[Space]\nCancel / back\n[Escape]\n[Backspace]", screen);
-            Assert.Contains("Left\n[A]\n[LeftArrow]", screen);
+            string data;
+            using (TestGame game = TestGame.FirstStart())
+            {
+                data = game.Data;
+                string screen = game.Run("click Settings", "click Controls", "screen");
+                Assert.Contains("Confirm\n[Return]\n[Space]\nCancel / back\n[Escape]\n[Backspace]", screen);
+                Assert.Contains("Right\n[D]\n[RightArrow]", screen);
 
-            game.Run("click Backspace", "key K", "click Invert camera (mouse)");
-            Assert.Contains("Cancel / back\n[Escape]\n[K]", game.Screen());
-            Assert.Contains("keys=\"Escape,None,K,None\"", File.ReadAllText(bindings));
-            Assert.True(hInput.GetAxisInvert("lookY_mouse"));
-            game.Run("click Save", "key K");
-            Assert.Contains("[Practice]", game.Screen());
+                game.Run("click Navigate menus with keyboard or controller", "click Keep the mouse pointer while using a controller");
+                Assert.Contains("\"forceKeyboardControllerNavigation\":true,\"keepMouseDuringControllerUse\":true", Settings(game));
+                game.Run("click Return", "key U", "click Cancel");
+                Assert.Contains("Confirm\n[Return]\n[Space]", game.Run("click Controls", "screen"));
+                Assert.Contains("\"forceKeyboardControllerNavigation\":false,\"keepMouseDuringControllerUse\":false", Settings(game));
 
-            game.Run("click Settings", "click Controls", "click Navigate menus with keyboard or controller", "click Keep the mouse pointer while using a controller");
-            Assert.Contains("\"forceKeyboardControllerNavigation\":true,\"keepMouseDuringControllerUse\":true", Settings(game));
-            game.Run("click Return", "key J", "click Cancel");
-            Assert.Contains("keys=\"Return,None,Space,None\"", File.ReadAllText(bindings));
-            Assert.Contains("\"forceKeyboardControllerNavigation\":false,\"keepMouseDuringControllerUse\":false", Settings(game));
+                game.Run("click Backspace", "key K", "click Invert camera (mouse)");
+                Assert.Contains("Cancel / back\n[Escape]\n[K]", game.Screen());
+                Assert.True(hInput.GetAxisInvert("lookY_mouse"));
+                game.Run("click Reset to default", "click Confirm");
+                Assert.Contains("Cancel / back\n[Escape]\n[Backspace]", game.Run("frames 1", "screen"));
+                Assert.False(hInput.GetAxisInvert("lookY_mouse"));
 
-            game.Run("click Controls", "click Reset to default", "click Confirm");
-            Assert.Contains("Cancel / back\n[Escape]\n[Backspace]", game.Run("frames 1", "screen"));
-            Assert.False(hInput.GetAxisInvert("lookY_mouse"));
-            Assert.Contains("keys=\"Escape,None,Backspace,None\"", File.ReadAllText(bindings));
+                game.Run("click D", "key J", "click Save", "quit");
+            }
+
+            using TestGame again = new TestGame(data);
+            again.Run("mouse 5 5");
+            again.Play(new ShellGameRunData { AxisType = AxisType.X }, "Game42");
+            ShellTests.Until(again, ShellGameManager.ShellGameState.Select);
+            again.Run("key D", "wait 0.3");
+            Assert.True(ShellTests.Highlighted(ShellSpawner.Instance.Shells[0, 0, 0]));
+            again.Run("key J", "wait 0.3");
+            Assert.True(ShellTests.Highlighted(ShellSpawner.Instance.Shells[1, 0, 0]));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Tests
         private static ShellGameManager Manager => ShellGameManager.Instance;
         private static ShellBehaviour[] Shells => ShellSpawner.Instance.Shells.Cast<ShellBehaviour>().ToArray();
         private static ShellBehaviour NutShell => Shells.Single(s => s.Nut != null);
-        private static bool Highlighted(ShellBehaviour shell) => shell.GetComponent<Animator>().GetBool("isSelected");
+        internal static bool Highlighted(ShellBehaviour shell) => shell.GetComponent<Animator>().GetBool("isSelected");
         private static float Difficulty => VallelioAdaptivityManager.Instance.CurrentItem(AbilityType.GameShellX).Difficulty;
 
         /// <summary>The shell game started as the difficulty select starts it, the mouse resting off the tables.</summary>
@@ -26,7 +26,7 @@ namespace Tests
             return game;
         }
 
-        private static void Until(TestGame game, ShellGameManager.ShellGameState state)
+        internal static void Until(TestGame game, ShellGameManager.ShellGameState state)
         {
             for (int i = 0; i < 3600 && Manager.GameState != state; i++) game.Host.Frames(1);
             Assert.Equal(state, Manager.GameState);

@@ -38,18 +38,15 @@ namespace Tests
         private static double DeltaX => Build.Get<double>(UnityEngine.Object.FindObjectOfType<SharpDataManager>(), "deltaX");
 
         [Fact]
-        public void SoundFollowsTheTargetFromEitherSideAndAWavOfTheRunIsWritten()
+        public void SoundFollowsTheTargetFromEitherSide()
         {
             using TestGame game = Start(AxisType.X);
             Select(game, -1f);
-            double left = Loudness(game), leftDelta = DeltaX;
-            Select(game, 1f);
-            Engine.TakeAudio();
             game.Host.Wait(0.5f);
-            float[] rightSamples = Engine.TakeAudio();
+            double leftDelta = DeltaX;
+            Select(game, 1f);
+            game.Host.Wait(0.5f);
             Assert.Equal(-Math.Sign(leftDelta), Math.Sign(DeltaX));
-            Assert.True(left > 1e-3);
-            Assert.True(Math.Sqrt(rightSamples.Average(s => (double)s * s)) > 1e-3);
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace Host
         /// <summary>The loading screen that TransitionManager shows while the next scene loads.</summary>
         public static GameObject LoadingScreen() => Prefab(() =>
         {
-            GameObject root = Ui("LoadingScreen", null, false);
+            GameObject root = Ui("LoadingScreen");
             Add<Canvas>(root);
             Text(root.transform, "##loadingScreen_Loading", "Label");
             Add<LoadingScreenAnimator>(Ui("Spinner", root.transform));

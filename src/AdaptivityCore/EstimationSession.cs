@@ -118,11 +118,7 @@ namespace AdaptivityCore
         public bool NormalizationActive { get => normalizationActive; set => normalizationActive = value; }
         public int StageGenerationDataOne { get => stageGenerationDataOne; set => stageGenerationDataOne = value; }
         public int StageGenerationDataTwo { get => stageGenerationDataTwo; set => stageGenerationDataTwo = value; }
-        public DateTime CreatedAt
-        {
-            get => DateTime.Parse(createdAt, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-            set => createdAt = value.ToString("o", CultureInfo.InvariantCulture);
-        }
+        public DateTime CreatedAt { set => createdAt = value.ToString("o", CultureInfo.InvariantCulture); }
         public string ApplicationVersion { get => applicationVersion; set => applicationVersion = value; }
         public RuntimePlatform OperatingSystem { get => operatingSystem; set => operatingSystem = value; }
         public string OperatingSystemVersion { get => operatingSystemVersion; set => operatingSystemVersion = value; }

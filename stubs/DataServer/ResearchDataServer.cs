@@ -24,13 +24,11 @@ namespace DataServer
 
         public ResearchDataServer(int port, string folder)
         {
-            Port = port;
             Folder = Path.GetFullPath(folder);
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
-        public int Port { get; }
         public string Folder { get; }
 
         public void Start()

@@ -1,7 +1,7 @@
 // Stand-in for the Complete Control input asset (hInput, hManager, hUtility, KeyTarget, UIRebindKey,
 // NewInput, HardShellStudios.CompleteControl.ControllerKey): named actions answer to keyboard
-// bindings read from the engine's input state; the bindings are saved to KeyBindings.xml in the data
-// folder and can be rebound and inverted.
+// bindings read from the engine's input state; the project's default bindings come from the host, and
+// the bindings are saved to KeyBindings.xml in the data folder and can be rebound and inverted.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,7 @@ public static class hInput
     {
         public string UniqueName, Action;
         public bool IsMouseAxis, IsController;
-        public KeyCode[] Keys = new KeyCode[4];
+        public KeyCode[] Keys;
         public ControllerKey ControllerKey;
         public bool Inverted;
     }
@@ -48,34 +48,10 @@ public static class hInput
 
     public static bool BlockInput { get; set; }
 
-    private static Binding Keyboard(string unique, string action, KeyCode positive, KeyCode negative, KeyCode positiveAlt, KeyCode negativeAlt) =>
-        new Binding { UniqueName = unique, Action = action, Keys = new[] { positive, negative, positiveAlt, negativeAlt } };
+    /// <summary>The project's input settings (the actions and their default bindings), handed in by the host.</summary>
+    internal static string settings;
 
-    private static Binding Controller(string unique, string action, ControllerKey key) =>
-        new Binding { UniqueName = unique, Action = action, IsController = true, ControllerKey = key };
-
-    internal static List<Binding> Defaults() => new List<Binding>
-    {
-        Keyboard("submit_keyboard", "Submit", KeyCode.Return, KeyCode.None, KeyCode.Space, KeyCode.None),
-        Keyboard("cancel_keyboard", "Cancel", KeyCode.Escape, KeyCode.None, KeyCode.Backspace, KeyCode.None),
-        Keyboard("openMenu_keyboard", "OpenMenu", KeyCode.Escape, KeyCode.None, KeyCode.P, KeyCode.None),
-        Keyboard("toggleSound_keyboard", "ToggleSound", KeyCode.M, KeyCode.None, KeyCode.None, KeyCode.None),
-        Keyboard("toggleLight_keyboard", "ToggleLight", KeyCode.F, KeyCode.None, KeyCode.L, KeyCode.None),
-        Keyboard("lookAtTarget_keyboard", "LookAtTarget", KeyCode.T, KeyCode.None, KeyCode.None, KeyCode.None),
-        Keyboard("horizontal_keyboard", "Horizontal", KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow),
-        Keyboard("vertical_keyboard", "Vertical", KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow),
-        Keyboard("depth_keyboard", "Depth", KeyCode.E, KeyCode.Q, KeyCode.PageUp, KeyCode.PageDown),
-        new Binding { UniqueName = "lookX_mouse", Action = "Look X", IsMouseAxis = true },
-        new Binding { UniqueName = "lookY_mouse", Action = "Look Y", IsMouseAxis = true },
-        Controller("submit_joypad", "Submit", ControllerKey.A),
-        Controller("cancel_joypad", "Cancel", ControllerKey.B),
-        Controller("openMenu_joypad", "OpenMenu", ControllerKey.Start),
-        Controller("toggleSound_joypad", "ToggleSound", ControllerKey.Back),
-        Controller("toggleLight_joypad", "ToggleLight", ControllerKey.X),
-        Controller("lookAtTarget_joypad", "LookAtTarget", ControllerKey.Y),
-        new Binding { UniqueName = "lookX_joypad", Action = "Look X", IsController = true },
-        new Binding { UniqueName = "lookY_joypad", Action = "Look Y", IsController = true },
-    };
+    internal static List<Binding> Defaults() => hManager.Read(XDocument.Parse(settings));
 
     internal static List<Binding> Bindings
     {
@@ -167,31 +143,28 @@ public class hManager : MonoBehaviour
     internal static void Load()
     {
         string path = hUtility.GetSavePath();
-        List<hInput.Binding> result = hInput.Defaults();
-        if (File.Exists(path))
-        {
-            foreach (XElement e in XDocument.Load(path).Root.Elements("Binding"))
-            {
-                hInput.Binding b = result.FirstOrDefault(x => x.UniqueName == (string)e.Attribute("name"));
-                if (b == null) continue;
-                b.Keys = ((string)e.Attribute("keys")).Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();
-                b.ControllerKey = (ControllerKey)Enum.Parse(typeof(ControllerKey), (string)e.Attribute("controller"));
-                b.Inverted = (bool)e.Attribute("inverted");
-            }
-            hInput.Bindings = result;
-        }
-        else
-        {
-            hInput.Bindings = result;
-            Save();
-        }
+        bool saved = File.Exists(path);
+        hInput.Bindings = saved ? Read(XDocument.Load(path)) : hInput.Defaults();
+        if (!saved) Save();
     }
+
+    internal static List<hInput.Binding> Read(XDocument document) => document.Root.Elements("Binding").Select(e => new hInput.Binding
+    {
+        UniqueName = (string)e.Attribute("name"),
+        Action = (string)e.Attribute("action"),
+        IsMouseAxis = (string)e.Attribute("type") == "mouse",
+        IsController = (string)e.Attribute("type") == "controller",
+        Keys = ((string)e.Attribute("keys")).Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray(),
+        ControllerKey = (ControllerKey)Enum.Parse(typeof(ControllerKey), (string)e.Attribute("controller")),
+        Inverted = (bool)e.Attribute("inverted"),
+    }).ToList();
 
     internal static void Save()
     {
         Directory.CreateDirectory(Application.persistentDataPath);
         new XDocument(new XElement("KeyBindings", hInput.Bindings.Select(b => new XElement("Binding",
-            new XAttribute("name", b.UniqueName), new XAttribute("action", b.Action),
+            new XAttribute("name", b.UniqueName), new XAttribute("type", b.IsMouseAxis ? "mouse" : b.IsController ? "controller" : "keyboard"),
+            new XAttribute("action", b.Action),
             new XAttribute("keys", string.Join(",", b.Keys)), new XAttribute("controller", b.ControllerKey),
             new XAttribute("inverted", b.Inverted))))).Save(hUtility.GetSavePath());
     }

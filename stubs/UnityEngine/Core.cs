@@ -168,7 +168,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (Type needed in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (needed != null && GetComponent(needed) == null) AddComponent(needed);
                 }

@@ -42,6 +42,9 @@ namespace UnityEngine.StandIn
 
         public static void RegisterScene(string name, Action build) => Runtime.sceneBuilders[name] = build;
 
+        /// <summary>The project's input settings: the actions and their default bindings, in the format of KeyBindings.xml.</summary>
+        public static string InputSettings { set => hInput.settings = value; }
+
         /// <summary>The factory runs at the first load; what it creates is an asset, never placed in a scene.</summary>
         public static void RegisterResource(string path, Func<Object> create) => Resources.Register(path, create);
 
