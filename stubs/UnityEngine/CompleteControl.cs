@@ -154,9 +154,9 @@ public class hManager : MonoBehaviour
         Action = (string)e.Attribute("action"),
         IsMouseAxis = (string)e.Attribute("type") == "mouse",
         IsController = (string)e.Attribute("type") == "controller",
-        Keys = ((string)e.Attribute("keys")).Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray(),
-        ControllerKey = (ControllerKey)Enum.Parse(typeof(ControllerKey), (string)e.Attribute("controller")),
-        Inverted = (bool)e.Attribute("inverted"),
+        Keys = ((string)e.Attribute("keys") ?? "None,None,None,None").Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray(),
+        ControllerKey = (ControllerKey)Enum.Parse(typeof(ControllerKey), (string)e.Attribute("controller") ?? "None"),
+        Inverted = (bool?)e.Attribute("inverted") == true,
     }).ToList();
 
     internal static void Save()
