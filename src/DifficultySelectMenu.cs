@@ -19,6 +19,8 @@ public class DifficultySelectMenu : Menu
     private Transform settingsParent;
     [SerializeField]
     private GameObject dropdownPrefab;
+    [SerializeField]
+    private TMPro.TextMeshProUGUI setupText;
     private GameManager gameManager;
     private PersistenceManager persistence;
 
@@ -171,7 +173,7 @@ public class DifficultySelectMenu : Menu
         }
     }
 
-    private void LoadPropertySettings()
+    public void LoadPropertySettings()
     {
         foreach (var item in GameObject.FindGameObjectsWithTag("Property"))
         {
@@ -288,6 +290,7 @@ public class DifficultySelectMenu : Menu
             }
         }
         setup += LanguageHelper.GetText("difficultySelectMenu_DifficultyModifier");
+        setupText.text = setup;
     }
 
     private void UpdateHighscore()

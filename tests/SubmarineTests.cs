@@ -183,6 +183,33 @@ namespace Tests
         }
 
         [Fact]
+        public void LevelSelectAfterXyzListsThe3DLevelsKeepsTheAxesAndPlaysTheChosenOneWhereCheckpointsAreRound()
+        {
+            using TestGame game = TestGame.FirstStart();
+            PersistenceManager.Instance.CurrentProfile.HasSeenSubmarineTutorial = true;
+            string screen = game.Run("click Practice", "click Confirm", "click PlaySubmarineGame", "choose Dropdown 3", "click Choose a level", "click Level 1", "screen");
+            Assert.Equal("Prefabs/Levels/3D/Level1", GameManager.Instance.RunDataToLoad.LevelPath);
+            Assert.Contains("Level: Level 1 | Description: A prepared level with fixed checkpoints.", screen);
+            Assert.Contains("Dropdown: <xyz>", screen);
+            game.Run("click Start", "wait 2.5");
+            Assert.Equal("3D-Game1", UnityEngine.StandIn.Engine.ActiveScene);
+
+            // A diagonal approach from the player's side, far point first so no leg crosses the sphere: not caught a bit beyond the radii (player 0.25), caught within.
+            var keys = new[] { (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S), (KeyCode.E, KeyCode.Q) };
+            Vector3 centre = Checkpoints(game)[0].transform.position, side = Player.position - centre;
+            Vector3 diagonal = new Vector3(side.x < 0 ? -1 : 1, side.y < 0 ? -1 : 1, side.z < 0 ? -1 : 1).normalized;
+            float reach = Checkpoints(game)[0].GetComponent<SphereCollider>().radius + 0.25f;
+            foreach (float distance in new[] { reach * 2 + 1, reach + 0.2f, reach - 0.2f })
+            {
+                Steer(game, centre + diagonal * distance, keys);
+                game.Host.Wait(0.2f);
+                Assert.Equal(distance < reach, game.Screen().Contains("1/3"));
+            }
+            ReachAll(game, keys);
+            Assert.Contains("GAME OVER", game.Screen());
+        }
+
+        [Fact]
         public void AdaptiveCheckpointIn2DLiesOnTheRandomSideNotAlwaysOnTheLastOneOffered()
         {
             using TestGame game = Start(new SubmarineGameRunData { IsAdaptivityEnabled = true });

@@ -47,16 +47,18 @@ namespace Host
             return root;
         });
 
-        /// <summary>One row per run-data setting (tagged Property: label, hidden property name, dropdown), the high scores and Start.</summary>
+        /// <summary>The mode and level text, one row per run-data setting (tagged Property: label, hidden property name, dropdown), the high scores, the level select (committing the rows first) and Start.</summary>
         public static GameObject DifficultySelectView() => Prefab(() =>
         {
             var (root, menu) = Screen<DifficultySelectMenu>("DifficultySelectView", "##difficultySelectMenu_Title");
             Add<TransitionManager>(root, "loadingObject", Make("LoadingScreen"));
             BackArrow(root.transform);
+            Set(menu, "setupText", Text(root.transform, "", "Setup"));
             GameObject settings = Ui("Settings", root.transform);
             Text(root.transform, "##difficultySelectMenu_HighScores", "HighScoresTitle");
             GameObject highScores = Ui("HighScores", root.transform);
-            Button(root.transform, "##levelSelectMenu_Title", menu, "ChangeMenu", (int)MenuType.LevelSelectView, "LevelSelect");
+            Button levelSelect = Button(root.transform, "##levelSelectMenu_Title", menu, "LoadPropertySettings", name: "LevelSelect");
+            Engine.Listen(levelSelect.onClick, menu, "ChangeMenu", (int)MenuType.LevelSelectView);
             SetAll(menu, "startButton", Button(root.transform, "##standard_Start", name: "Start"), "showHighscoreContent", highScores.transform, "settingsParent", settings.transform,
                 "dropdownPrefab", Prefab(() =>
                 {

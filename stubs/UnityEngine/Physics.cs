@@ -20,6 +20,11 @@ namespace UnityEngine
 
         internal Bounds WorldBounds() => WorldBounds(transform, LocalBounds());
 
+        /// <summary>The world radius of a round collider (a sphere, a capsule no longer than wide); negative for one tested as its box.</summary>
+        internal virtual float WorldRadius() => -1f;
+
+        internal float Scaled(float r) => r * Math.Max(Math.Abs(transform.lossyScale.x), Math.Max(Math.Abs(transform.lossyScale.y), Math.Abs(transform.lossyScale.z)));
+
         /// <summary>The axis-aligned box around a local box moved into the world by the transform.</summary>
         internal static Bounds WorldBounds(Transform transform, Bounds local)
         {
@@ -47,6 +52,7 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         internal override Bounds LocalBounds() => new Bounds(center, Vector3.one * radius * 2f);
+        internal override float WorldRadius() => Scaled(radius);
     }
 
     public class CapsuleCollider : Collider
@@ -62,6 +68,8 @@ namespace UnityEngine
             size[direction] = Math.Max(height, radius * 2f);
             return new Bounds(center, size);
         }
+
+        internal override float WorldRadius() => height <= radius * 2f ? Scaled(radius) : -1f;
     }
 
     public class MeshCollider : Collider
@@ -77,6 +85,7 @@ namespace UnityEngine
         internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.one);
 
         internal Bounds WorldBounds() => Collider.WorldBounds(transform, LocalBounds());
+        internal virtual float WorldRadius() => -1f;
     }
 
     public class BoxCollider2D : Collider2D
@@ -89,6 +98,7 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         internal override Bounds LocalBounds() => new Bounds(offset, new Vector3(radius * 2f, radius * 2f, 0));
+        internal override float WorldRadius() => radius * Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y));
     }
 
     public class Rigidbody : Component
@@ -210,25 +220,26 @@ namespace UnityEngine
             var now = new HashSet<(Component, Component)>();
             var colliders = Colliders().ToList();
             var boxes = colliders.Select(c => c.WorldBounds()).ToList();
+            var radii = colliders.Select(c => c.WorldRadius()).ToList();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || !boxes[i].Intersects(boxes[j])) continue;
+                    if (a.gameObject == b.gameObject || !Overlap(boxes[i], radii[i], boxes[j], radii[j])) continue;
                     if (!a.isTrigger && !b.isTrigger && a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
                     now.Add((a, b));
                 }
             }
             var colliders2D = Colliders2D().ToList();
             var boxes2D = colliders2D.Select(c => c.WorldBounds()).ToList();
+            var radii2D = colliders2D.Select(c => c.WorldRadius()).ToList();
             for (int i = 0; i < colliders2D.Count; i++)
             {
                 for (int j = i + 1; j < colliders2D.Count; j++)
                 {
                     if (colliders2D[i].gameObject == colliders2D[j].gameObject) continue;
-                    Bounds p = boxes2D[i], q = boxes2D[j];
-                    if (p.min.x <= q.max.x && p.max.x >= q.min.x && p.min.y <= q.max.y && p.max.y >= q.min.y) now.Add((colliders2D[i], colliders2D[j]));
+                    if (Overlap(Flat(boxes2D[i]), radii2D[i], Flat(boxes2D[j]), radii2D[j])) now.Add((colliders2D[i], colliders2D[j]));
                 }
             }
 
@@ -245,6 +256,22 @@ namespace UnityEngine
                 Send(pair.Item2, pair.Item1, "Exit");
             }
             touching = now;
+        }
+
+        /// <summary>Round shapes touch by their centres' distance, a round one and a box by the box's point closest to its centre, boxes by their overlap.</summary>
+        private static bool Overlap(Bounds p, float pr, Bounds q, float qr)
+        {
+            if (pr < 0) return qr < 0 ? p.Intersects(q) : Overlap(q, qr, p, pr);
+            Vector3 c = p.center, closest = qr >= 0 ? q.center
+                : new Vector3(Mathf.Clamp(c.x, q.min.x, q.max.x), Mathf.Clamp(c.y, q.min.y, q.max.y), Mathf.Clamp(c.z, q.min.z, q.max.z));
+            return (closest - c).magnitude <= pr + Math.Max(qr, 0f);
+        }
+
+        /// <summary>A 2D shape without depth: the plane's overlap ignores z.</summary>
+        private static Bounds Flat(Bounds b)
+        {
+            b.center.z = b.extents.z = 0;
+            return b;
         }
 
         /// <summary>Pushes a body out of a collider without a body along the axis of least overlap and stops it on that axis.</summary>
