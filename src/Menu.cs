@@ -137,8 +137,7 @@ public class Menu : MonoBehaviour
             yesCase.Invoke();
 
         Destroy(canvas);
-        // Cleared so a new dialog can start right after this one
-        // ends.
+        // Cleared so a new dialog can start right after this one ends.
         coroutine = null;
         eventSystem.gameObject.SetActive(true);
     }
