@@ -316,7 +316,7 @@ public class PersistenceAdaptivityManager : MonoBehaviour
 
                 AbilityType abilityType = (AbilityType) abilityTypeAsNumber;
                 
-                FileStream fileStream = fileInfo.Open(FileMode.Open);
+                using FileStream fileStream = fileInfo.Open(FileMode.Open);
                 var estimationSessionJson = (string) binaryFormatter.Deserialize(fileStream);
                 fileStream.Close();
                 
@@ -381,7 +381,7 @@ public class PersistenceAdaptivityManager : MonoBehaviour
 
             var itemWindow = new ItemWindow();
                 
-            FileStream fileStream = fileInfo.Open(FileMode.Open);
+            using FileStream fileStream = fileInfo.Open(FileMode.Open);
 
             // Overwrites a fresh ItemWindow, so any field missing from the JSON keeps its default
             // value.

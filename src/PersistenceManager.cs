@@ -543,7 +543,7 @@ public class PersistenceManager : MonoBehaviour
             var location = Path.Combine(saveLocation, data.name + ".pso");
             if (File.Exists(location))
             {
-                var file = File.Open(location, FileMode.Open);
+                using var file = File.Open(location, FileMode.Open);
                 // FromJsonOverwrite keeps fields that are absent from the JSON.
                 JsonUtility.FromJsonOverwrite((string)binaryFormatter.Deserialize(file), data);
                 file.Close();
@@ -563,7 +563,7 @@ public class PersistenceManager : MonoBehaviour
         for (int i = 0; i < allFiles.Length; i++)
         {
             var profile = ScriptableObject.CreateInstance<Profile>();
-            var file = allFiles[i].Open(FileMode.Open);
+            using var file = allFiles[i].Open(FileMode.Open);
             JsonUtility.FromJsonOverwrite((string)binaryFormatter.Deserialize(file), profile);
             file.Close();
             // Two files with the same ProfileName make Add throw.
@@ -654,18 +654,19 @@ public class PersistenceManager : MonoBehaviour
         try
         {
             // Counts running processes whose name contains the product name, and quits when more
-            // than one is found. Missing process access is logged and ignored.
+            // than one is found. Only those are asked whether they have exited. Missing process
+            // access is logged and ignored.
             var procs = Process.GetProcesses();
             int counter = 0;
             foreach (var proc in procs)
             {
                 if (proc != null)
                 {
-                    if (!proc.HasExited)
+                    if (proc.ProcessName != null)
                     {
-                        if (proc.ProcessName != null)
+                        if (proc.ProcessName.Contains(Application.productName))
                         {
-                            if (proc.ProcessName.Contains(Application.productName))
+                            if (!proc.HasExited)
                             {
                                 counter++;
                             }

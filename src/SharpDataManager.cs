@@ -122,7 +122,14 @@ public class SharpDataManager : PDManager
 
         // After a scene change the next non-zero deltaZ sets the starting side again without
         // playing the cue.
-        SceneManager.activeSceneChanged += (Scene a, Scene b) => { resetStartingPoint = true; };
+        SceneManager.activeSceneChanged += ResetStartingPoint;
+    }
+
+    void ResetStartingPoint(Scene a, Scene b) { resetStartingPoint = true; }
+
+    void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= ResetStartingPoint;
     }
 
     void LateUpdate()

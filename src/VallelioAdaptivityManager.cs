@@ -219,7 +219,7 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 
 		if (Debug.isDebugBuild || Application.isEditor) {
 			SetupAdapativityGraph();
-			graphObject.GetComponentInChildren<GraphWindow>().UpdateGraph(diffs);
+			graphObject.GetComponentInChildren<GraphWindow>(true).UpdateGraph(diffs);
 		}
 		
 		// Stage generation data is taken only from a list of exactly two entries. Any other count
