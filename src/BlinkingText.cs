@@ -20,7 +20,7 @@ public class BlinkingText : MonoBehaviour
 
     void OnDisable()
     {
-        StopCoroutine(Blink());
+        StopAllCoroutines();
         // Leaves the text hidden, so the next enable starts by showing it.
         text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
     }
@@ -37,7 +37,7 @@ public class BlinkingText : MonoBehaviour
                 text.color = new Color(text.color.r, text.color.g, text.color.b, 1);
                 yield return new WaitForSeconds(0.7f);
             }
-            else if (text.color.a == 1f)
+            else
             {
                 text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
                 yield return new WaitForSeconds(0.7f);

@@ -226,6 +226,9 @@ public class ProfileSlider : MonoBehaviour
 
     private void OnEnable()
     {
+        // A slide cut short when the menu was hidden never ran to its end, where sliding is unlocked.
+        slideLock = true;
+        scrollComponent.enabled = true;
         UpdateProfiles();
     }
 

@@ -18,9 +18,9 @@ public class SmoothDeltaSlider : MonoBehaviour
 
     public void SetValue(float newTotal)
     {
-        // Changes build up against the last settled total, so several updates during one animation
-        // merge into one delta.
-        delta += newTotal - total;
+        // Changes are measured against the last settled total, so several updates during one
+        // animation merge into one delta.
+        delta = newTotal - total;
         if (delta != 0)
         {
             animationTime = 0;

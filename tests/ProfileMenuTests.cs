@@ -29,6 +29,7 @@ namespace Tests
             Assert.Contains("Anna\n[Bert]", screen);
             Assert.Contains("\"currentProfile\":\"Bert\"", Settings(game));
 
+            game.Run("click Bert", "key A", "click Rename", "click <");
             Assert.Contains("[Anna]\nBert", game.Run("click Bert", "key A", "wait 0.5", "key Return", "screen"));
             Assert.Contains("\"currentProfile\":\"Anna\"", Settings(game));
             game.Run("key D", "wait 0.5", "click Bert");

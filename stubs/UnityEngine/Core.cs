@@ -359,6 +359,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutine(this, routine, null);
 
         public void StopCoroutine(IEnumerator routine) => Runtime.StopCoroutine(this, null, routine);
+
+        public void StopAllCoroutines() => Runtime.StopAllCoroutines(this);
     }
 
     public class ScriptableObject : Object
