@@ -45,16 +45,13 @@ public class IntDeltaText : MonoBehaviour
     /// <param name="newTotal">The new value that should be displayed in the future (but with delta text first)</param>
     public void SetNumber(int newTotal)
     {
-        // Delta is measured against the applied total, which still lacks any pending delta.
-        delta = newTotal - total;
-        // A pending animation is finished first. Because the delta was already taken against the
-        // old total, ApplyDeltaToTotal adds the whole jump and then sets delta to 0, so the new
-        // change shows no animation. Example: total 10 with +5 pending, SetNumber(20) shows 20
-        // right away.
+        // A pending animation is finished first, so the new delta is measured against a total
+        // that includes it. Example: total 10 with +5 pending, SetNumber(20) shows 15 and +5.
         if (tmpDelta.enabled)
         {
             ApplyDeltaToTotal();
         }
+        delta = newTotal - total;
         if(delta != 0)
         {
             tmpDelta.enabled = true;

@@ -3,7 +3,8 @@ using UnityEngine;
 public class LoadingScreenAnimator : MonoBehaviour
 {
     RectTransform rectTransform;
-    Transform startTransform;
+    Vector3 startPosition;
+    Quaternion startRotation;
     float randomOffset;
     /// <summary>
     /// Starts at one step so the first rotation happens after about one frame's time.
@@ -14,7 +15,8 @@ public class LoadingScreenAnimator : MonoBehaviour
     void Awake()
     {
         rectTransform = GetComponent<RectTransform>();
-        startTransform = rectTransform.transform;
+        startPosition = rectTransform.position;
+        startRotation = rectTransform.rotation;
         // Random direction with a magnitude of 2.5 to 11.5 degrees, so the spin is never near
         // still.
         if (Random.Range(0, 2) == 0)
@@ -38,12 +40,12 @@ public class LoadingScreenAnimator : MonoBehaviour
         {
             delay = diff;
             // About 60 steps per second of real time, independent of frame rate.
-            rectTransform.Rotate(new Vector3(0, 0, rectTransform.rotation.z + randomOffset));
+            rectTransform.Rotate(new Vector3(0, 0, randomOffset));
         }
     }
 
     private void OnDestroy()
     {
-        rectTransform.transform.SetPositionAndRotation(startTransform.position, startTransform.rotation);
+        rectTransform.transform.SetPositionAndRotation(startPosition, startRotation);
     }
 }
