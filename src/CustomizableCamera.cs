@@ -250,7 +250,7 @@ public class CustomizableCamera : MonoBehaviour
     {
         //if there is an object between the camera and the player move the camera closer
         if (Physics.Raycast(checkPos, (player.position + Vector3.up * deltaPlayerHeight) - checkPos, out var hit,
-                relCameraPosMag))
+                relCameraPosMag, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
         {
             // Triggers and the player itself never block the view.
             if (hit.transform != player && !hit.transform.GetComponent<Collider>().isTrigger)

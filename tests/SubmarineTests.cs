@@ -149,6 +149,17 @@ namespace Tests
             Assert.Equal("DarkSkybox", RenderSettings.skybox.name);
             Assert.InRange(Quaternion.Angle(camera.rotation, Quaternion.identity), 0f, 0.01f);
 
+            // A trigger around the camera does not hide a wall farther on: the camera moves in front of the wall.
+            var trigger = new GameObject("Trigger").AddComponent<BoxCollider>();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.transform.position = new Vector3(0, 0.5f, -3f);
+            wall.transform.position = new Vector3(0, 0.5f, -1.5f);
+            game.Run("wait 1");
+            Assert.InRange(camera.position.z, -1f, 0f);
+            UnityEngine.Object.Destroy(trigger.gameObject);
+            UnityEngine.Object.Destroy(wall.gameObject);
+
             ReachAll(game, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S), (KeyCode.E, KeyCode.Q));
             Assert.Contains("GAME OVER", game.Screen());
             Assert.Equal(AxisType.XYZ, Assert.Single(PersistenceManager.Instance.CurrentProfile.Results).AxisType);

@@ -136,6 +136,8 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
     }
 
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
@@ -145,7 +147,8 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
             Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             hitInfo = default;
             Vector3 dir = direction.normalized;
@@ -153,7 +156,7 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in PhysicsWorld.Colliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && (queryTriggerInteraction == QueryTriggerInteraction.Ignore || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))) continue;
                 if (PhysicsWorld.RayBox(origin, dir, c.WorldBounds(), out float distance) && distance <= best)
                 {
                     best = distance;
