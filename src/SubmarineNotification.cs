@@ -71,12 +71,12 @@ public class SubmarineNotification : MonoBehaviour
         if (currentlyUsingTimedMaterial)
         {
             timeCounterMaterialChange += Time.deltaTime;
-            // After the wait, the stop material is set first, because ChangeMaterial returns early
-            // while the timed flag is still set.
+            // After the wait, the timed flag is cleared first, because ChangeMaterial returns early
+            // while it is set.
             if (timeCounterMaterialChange > materialChangeWaitingTime)
             {
-                ChangeMaterial(SubmarineNoficationEvent.NotMoving);
                 currentlyUsingTimedMaterial = false;
+                ChangeMaterial(SubmarineNoficationEvent.NotMoving);
             }
         }
     }

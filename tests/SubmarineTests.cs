@@ -108,6 +108,9 @@ namespace Tests
             Leave(game, 0);
             Assert.Equal("(0.00, 0.00, 0.00)", Player.position.ToString());
             Assert.Equal(2, Lives(game));
+            var notification = UnityEngine.Object.FindObjectOfType<SubmarineNotification>();
+            for (int i = 0; i < 300 && Build.Get<bool>(notification, "currentlyUsingTimedMaterial"); i++) game.Host.Frames(1);
+            Assert.Equal("Stop", notification.GetComponent<MeshRenderer>().sharedMaterials[3].name); // the lost-life colour ends with its wait
 
             Reach(game, 0, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S));
             Leave(game, 1);
