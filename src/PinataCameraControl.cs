@@ -241,7 +241,7 @@ public class PinataCameraControl : MonoBehaviour
             Camera fokusCamera = activeCamera == 0 ? firstPersonCamera : thirdPersonCamera;
             // On a returning focus the earlier start look point is kept so the camera ends where
             // it started.
-            startRotation = reverse ? startRotation : startPostion + fokusCamera.transform.forward;
+            startRotation = reverse ? startRotation : fokusCamera.transform.position + fokusCamera.transform.forward;
             if (reverse)
             {
                 fokusCamera.transform.LookAt(lookAt);
