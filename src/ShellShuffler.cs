@@ -20,7 +20,7 @@ public class ShellShuffler : MonoBehaviour
     /// The chance 1 divided by fakeSwapOdds to not actually swap two shells, but instead swapping them back to the start.
     /// </summary>
     [SerializeField]
-    [Range(0, 1)]
+    [Range(2, 100)]
     [Tooltip(
         "The chance 1 divided by fakeSwapOdds to not actually swap two shells, but instead swapping them back to the start.")]
     private int fakeSwapOdds = 5;
