@@ -108,6 +108,9 @@ namespace Tests
             Leave(game, 0);
             Assert.Equal("(0.00, 0.00, 0.00)", Player.position.ToString());
             Assert.Equal(2, Lives(game));
+            var notification = UnityEngine.Object.FindObjectOfType<SubmarineNotification>();
+            for (int i = 0; i < 300 && Build.Get<bool>(notification, "currentlyUsingTimedMaterial"); i++) game.Host.Frames(1);
+            Assert.Equal("Stop", notification.GetComponent<MeshRenderer>().sharedMaterials[3].name); // the lost-life colour ends with its wait
 
             Reach(game, 0, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S));
             Leave(game, 1);
@@ -148,6 +151,17 @@ namespace Tests
             game.Run("key F", "wait 1");
             Assert.Equal("DarkSkybox", RenderSettings.skybox.name);
             Assert.InRange(Quaternion.Angle(camera.rotation, Quaternion.identity), 0f, 0.01f);
+
+            // A trigger around the camera does not hide a wall farther on: the camera moves in front of the wall.
+            var trigger = new GameObject("Trigger").AddComponent<BoxCollider>();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.transform.position = new Vector3(0, 0.5f, -3f);
+            wall.transform.position = new Vector3(0, 0.5f, -1.5f);
+            game.Run("wait 1");
+            Assert.InRange(camera.position.z, -1f, 0f);
+            UnityEngine.Object.Destroy(trigger.gameObject);
+            UnityEngine.Object.Destroy(wall.gameObject);
 
             ReachAll(game, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S), (KeyCode.E, KeyCode.Q));
             Assert.Contains("GAME OVER", game.Screen());
