@@ -218,8 +218,8 @@ public class ShellShuffler : MonoBehaviour
             throw new ArgumentException("You can't swap the same shell with itself!");
         }
 
-        // With fakeSwapOdds at 5 there is a one in five chance; 0 would make Next throw, and 1
-        // makes every swap fake.
+        // With fakeSwapOdds at 5 there is a one in five chance; 0 or 1 would make every swap
+        // fake, which the range keeps out.
         bool fakeSwap = rng.Next(0, fakeSwapOdds) == 0;
 
         firstShell.StartSwap(secondShell.gameObject, GetComponent<ShellShuffler>(), fakeSwap);
