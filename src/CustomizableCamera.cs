@@ -263,7 +263,7 @@ public class CustomizableCamera : MonoBehaviour
     private bool ReverseViewingPosCheck(Vector3 checkPos, float deltaPlayerHeight, float maxDistance)
     {
         if (Physics.Raycast((player.position + Vector3.up * deltaPlayerHeight), checkPos - player.position,
-                out var hit, maxDistance))
+                out var hit, maxDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
         {
             // The camera's own collider is ignored on the reverse ray.
             if (hit.transform != player && hit.transform != transform && !hit.transform.GetComponent<Collider>().isTrigger)
