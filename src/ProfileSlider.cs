@@ -226,7 +226,8 @@ public class ProfileSlider : MonoBehaviour
 
     private void OnEnable()
     {
-        // A slide cut short when the menu was hidden never ran to its end, where sliding is unlocked.
+        // A slide cut short when the menu was hidden never ran to its end, where sliding is
+        // unlocked.
         slideLock = true;
         scrollComponent.enabled = true;
         UpdateProfiles();

@@ -125,7 +125,10 @@ public class SharpDataManager : PDManager
         SceneManager.activeSceneChanged += ResetStartingPoint;
     }
 
-    void ResetStartingPoint(Scene a, Scene b) { resetStartingPoint = true; }
+    void ResetStartingPoint(Scene a, Scene b)
+    {
+        resetStartingPoint = true;
+    }
 
     void OnDestroy()
     {

@@ -154,9 +154,10 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             float best = maxDistance;
             bool found = false;
+            bool hitTriggers = queryTriggerInteraction == QueryTriggerInteraction.UseGlobal ? queriesHitTriggers : queryTriggerInteraction == QueryTriggerInteraction.Collide;
             foreach (Collider c in PhysicsWorld.Colliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && (queryTriggerInteraction == QueryTriggerInteraction.Ignore || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !hitTriggers)) continue;
                 if (PhysicsWorld.RayBox(origin, dir, c.WorldBounds(), out float distance) && distance <= best)
                 {
                     best = distance;
