@@ -226,7 +226,18 @@ public class PinataGameManager : MonoBehaviour
 
         axisUIName.text = LanguageHelper.GetText(AxisType.ToString());
         // This handler keeps the axis label localised whenever the language changes.
-        PersistenceManager.Instance.OnLanguageChanged += () => { axisUIName.text = LanguageHelper.GetText(AxisType.ToString()); };
+        PersistenceManager.Instance.OnLanguageChanged += UpdateAxisUIName;
+    }
+
+    private void UpdateAxisUIName()
+    {
+        axisUIName.text = LanguageHelper.GetText(AxisType.ToString());
+    }
+
+    // The handler is removed with the game, so a later language change does not reach it.
+    private void OnDestroy()
+    {
+        PersistenceManager.Instance.OnLanguageChanged -= UpdateAxisUIName;
     }
     private void SetupRunData()
     {

@@ -303,6 +303,7 @@ public class ShellGameManager : MonoBehaviour
     private void OnDestroy()
     {
         AudioManager.Instance.GameModeMutedSonification = true;
+        PersistenceManager.Instance.OnLanguageChanged -= UpdateAxesUI;
     }
 
     /// <summary>

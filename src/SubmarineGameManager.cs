@@ -710,7 +710,7 @@ public class SubmarineGameManager : MonoBehaviour
 
         // To make sure the Axis Title gets changed if the language is changed
         // we make sure to subscribe to the Language change event here.
-        PersistenceManager.Instance.OnLanguageChanged += () => { this.axisUIName.text = LanguageHelper.GetText(this.axisType.ToString()); };
+        PersistenceManager.Instance.OnLanguageChanged += this.UpdateAxisUIName;
 
 
         // A list which keeps track of the checkpoint targets. It is getting sorted before execution.
@@ -799,6 +799,17 @@ public class SubmarineGameManager : MonoBehaviour
         }
 
         Audio.GameModeMutedSonification = false;
+    }
+
+    private void UpdateAxisUIName()
+    {
+        this.axisUIName.text = LanguageHelper.GetText(this.axisType.ToString());
+    }
+
+    // The handler is removed with the game, so a later language change does not reach it.
+    private void OnDestroy()
+    {
+        PersistenceManager.Instance.OnLanguageChanged -= this.UpdateAxisUIName;
     }
 
     /// <summary>

@@ -49,6 +49,7 @@ namespace Tests
             Assert.Equal(new[] { "7", "10", "700" }, saved.Values);
 
             game.Run("click Restart", "wait 5");
+            TestGame.AssertNoLanguageHandlerOfADestroyedObject();
             for (int round = 1; round <= 10; round++) Round(game, Target > 0 ? -1f : 1f);
             game.Host.Wait(4f);
             Assert.Contains("Score: 0 | Your best: 700", game.Screen());

@@ -115,6 +115,8 @@ namespace Tests
             Assert.Equal(new[] { score.ToString() }, saved.Values);
             Assert.NotNull(PersistenceAdaptivityManager.Instance.CurrentAbility(AbilityType.GameShellX));
             Assert.Contains(Directory.GetDirectories(game.Data, "*", SearchOption.AllDirectories), d => d.EndsWith("GameShellX"));
+            game.Run("click Restart", "wait 2.5");
+            TestGame.AssertNoLanguageHandlerOfADestroyedObject();
         }
 
         [Fact]

@@ -125,6 +125,7 @@ namespace Tests
             Assert.Empty(PersistenceManager.Instance.CurrentProfile.Results);
             game.Run("click Restart", "wait 2.5");
             Assert.Contains("0/5", game.Screen());
+            TestGame.AssertNoLanguageHandlerOfADestroyedObject();
             Assert.Equal(3, Lives(game));
         }
 

@@ -51,6 +51,10 @@ namespace Tests
             return game;
         }
 
+        /// <summary>Asserts that no object left with its scene still listens for a language change.</summary>
+        public static void AssertNoLanguageHandlerOfADestroyedObject() =>
+            Assert.DoesNotContain(PersistenceManager.Instance.OnLanguageChanged.GetInvocationList(), d => d.Target is UnityEngine.Object o && o == null);
+
         public void Dispose()
         {
             Assert.DoesNotContain(Engine.Errors, e => !e.StartsWith("Warning"));
