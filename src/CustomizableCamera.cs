@@ -253,7 +253,7 @@ public class CustomizableCamera : MonoBehaviour
                 relCameraPosMag, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
         {
             // Triggers and the player itself never block the view.
-            if (hit.transform != player && !hit.transform.GetComponent<Collider>().isTrigger)
+            if (hit.transform != player && !hit.collider.isTrigger)
                 return false;
         }
 
@@ -266,7 +266,7 @@ public class CustomizableCamera : MonoBehaviour
                 out var hit, maxDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
         {
             // The camera's own collider is ignored on the reverse ray.
-            if (hit.transform != player && hit.transform != transform && !hit.transform.GetComponent<Collider>().isTrigger)
+            if (hit.transform != player && hit.transform != transform && !hit.collider.isTrigger)
                 return false;
         }
 

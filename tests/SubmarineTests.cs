@@ -156,13 +156,16 @@ namespace Tests
             // A trigger around the camera does not hide a wall farther on: the camera moves in front of the wall.
             var trigger = new GameObject("Trigger").AddComponent<BoxCollider>();
             var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            var body = new GameObject("Body").AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            wall.transform.SetParent(body.transform); // a ray hitting the wall reports the body, which has no collider
             trigger.isTrigger = true;
             trigger.transform.position = new Vector3(0, 0.5f, -3f);
             wall.transform.position = new Vector3(0, 0.5f, -1.5f);
             game.Run("wait 1");
             Assert.InRange(camera.position.z, -1f, 0f);
             UnityEngine.Object.Destroy(trigger.gameObject);
-            UnityEngine.Object.Destroy(wall.gameObject);
+            UnityEngine.Object.Destroy(body.gameObject);
 
             ReachAll(game, (KeyCode.D, KeyCode.A), (KeyCode.W, KeyCode.S), (KeyCode.E, KeyCode.Q));
             Assert.Contains("GAME OVER", game.Screen());

@@ -133,7 +133,7 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
+        public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
     }
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
