@@ -22,6 +22,12 @@ public class BatController : MonoBehaviour
     /// </summary>
     public void UseBat(Vector3 aim)
     {
+        // A throw still in flight ends first, so the new one starts from the pose before it.
+        if (batFlying)
+        {
+            bat.position = startPosition;
+            animationProgress = 0.0f;
+        }
         startPosition = bat.position;
         childStartPosition = bat.transform.GetChild(0).localPosition;
         AxisType axisType = PinataGameManager.Instance.AxisType;

@@ -140,9 +140,8 @@ public class Dartboard2D : IAdaptivityStage
         {
             wereItemsGenerated.Add(abilityType, false);
         }
-        // Uses the parameter degree, so with the default -1 the id contains -1 rather than the
-        // random angle.
-        taskId = $"{stageIdprefix}_d_{degree}_r_{rings}_r_{radius}_cr_{currentRing}";
+        // Uses the board's own degree and ring, so a randomized one is in the id too.
+        taskId = $"{stageIdprefix}_d_{this.degree}_r_{rings}_p_{pieces}_r_{radius}_cr_{this.currentRing}";
         Guid = System.Guid.NewGuid().ToString();
     }
     #endregion

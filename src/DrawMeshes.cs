@@ -103,9 +103,10 @@ public class DrawMeshes : MonoBehaviour
     public void DestroyPieces()
     {
         // Slots that were never filled are null. Unity's Destroy accepts null, so every slot is
-        // cleared without a check.
+        // cleared; a filled one also takes the mesh made for it with it.
         for (int i = 0; i < meshes.Length; i++)
         {
+            if (meshes[i] != null) Destroy(meshes[i].GetComponent<MeshFilter>().sharedMesh);
             Destroy(meshes[i]);
             meshes[i] = null;
         }

@@ -219,13 +219,15 @@ public class PinataCameraControl : MonoBehaviour
             SwitchAnimationProgress = 0;
             CameraSwitchActive = false;
             // After a reverse switch this is overwritten with 0, so the first person camera
-            // becomes active again.
+            // becomes active again, and reverse is cleared so the next focus turns toward its
+            // target.
             activeCamera = 1;
             if (reverse)
             {
                 firstPersonCamera.enabled = true;
                 thirdPersonCamera.enabled = false;
                 activeCamera = 0;
+                reverse = false;
             }
         }
     }

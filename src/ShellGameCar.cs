@@ -46,7 +46,7 @@ public class ShellGameCar : MonoBehaviour {
             } else {
                 transform.position = startPosition;
                 // The limit is re-rolled only when the car faces its original direction.
-                if (transform.rotation == startOrientation) {
+                if (Quaternion.Angle(transform.rotation, startOrientation) == 0f) {
                     RandomizeMaxTravelDistance();
                 }
             }

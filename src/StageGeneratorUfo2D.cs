@@ -49,11 +49,11 @@ public class StageGeneratorUfo2D : AdaptivityCore.IStageGenerator
             int countToReport = runData.HumanColorDistribution[colorNameToReport];
 			runData.HumanColorDistribution[colorNameToReport] = 0;
 
-            // Counts are spread one per remaining colour from the last back; with 7 and 3 colours
-            // left, each gets 3 and one count is lost, since a count of 1 is never moved.
-            while (countToReport > 1)
+            // Counts are spread one per remaining colour from the last back until none is left;
+            // with 7 and 3 colours left, the last gets 3 and the others 2.
+            while (countToReport > 0)
             {
-                for(int j = selectedHumans.Count - 1; j >= 0; j--)
+                for(int j = selectedHumans.Count - 1; j >= 0 && countToReport > 0; j--)
                 {
                     string key = runData.HumanColorDistribution.ElementAt(j).Key;
                     runData.HumanColorDistribution[key]++;

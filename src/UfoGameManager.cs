@@ -132,6 +132,7 @@ public class UfoGameManager : MonoBehaviour
             playTime -= timeReward;
             additionalTimerText.text = "+" + string.Format("{0}", timeReward);
             timeToDisplayTimeReward = 3f;
+            additionalTimerText.color = timeRewardColor;
             ufoNotificationMaterial.ChangeUfoMaterialToCorrectHumanLight();
         }
         else if (distance > 0.5f && ignoreFailedHumans == false)
@@ -307,7 +308,7 @@ public class UfoGameManager : MonoBehaviour
         }
 
         // Check if current Item is the queried new Item to avoid catching the same human twice in case of a faulty ItemGenerator
-        while (aHuman.Reference.gameObject == WantedHuman)
+        while (aHuman.Reference == null || aHuman.Reference.gameObject == WantedHuman)
         {
             UnityEngine.Debug.Log("Next Human is the same as current one choose another one");
             aHuman = (AdaptivityHuman)VallelioAdaptivityManager.Instance.DenyItem(currentAbilityType, aHuman);

@@ -351,13 +351,12 @@ public class UfoStage2D : IAdaptivityStage
         }
 
         /// <summary>
-        /// The ability type is ignored; the functions fall back to the UfoItemFunctions defaults,
-        /// dropping any passed to GenItems.
+        /// The ability type is ignored; the functions set by GenItems are used again.
         /// </summary>
         public void UpdateItemParameter(AbilityType a)
         {
            
-                CalculateItemParametersUfo2D();
+                CalculateItemParametersUfo2D(difficultyFuncUfo2D, discriminationFuncUfo2D, guessingProbFuncUfo2D);
            
 
         }
