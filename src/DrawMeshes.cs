@@ -102,8 +102,8 @@ public class DrawMeshes : MonoBehaviour
 
     public void DestroyPieces()
     {
-        // Slots that were never filled are null. Unity's Destroy accepts null, so every slot is
-        // cleared; a filled one also takes the mesh made for it with it.
+        // Slots that were never filled are null; Unity's Destroy accepts null. A filled slot's
+        // mesh was made at runtime, so it is destroyed too.
         for (int i = 0; i < meshes.Length; i++)
         {
             if (meshes[i] != null) Destroy(meshes[i].GetComponent<MeshFilter>().sharedMesh);
