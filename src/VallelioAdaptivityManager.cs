@@ -69,52 +69,52 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 	/// <summary>
 	/// Denies the item.
 	/// </summary>
-	/// <param name="a">The AbilityType.</param>
+	/// <param name="abilityType">The AbilityType.</param>
 	/// <param name="item">The item.</param>
 	/// <param name="stage">The stage.</param>
 	/// <returns>the next item</returns>
-	public AdaptivityItem DenyItem(AbilityType a, AdaptivityItem item, IAdaptivityStage stage = null) {
+	public AdaptivityItem DenyItem(AbilityType abilityType, AdaptivityItem item, IAdaptivityStage stage = null) {
 		// Denying comes before selection so the denied item is excluded from the pick.
-		estimationSessions[a].DenyItem(item);
-		return estimationSessions[a].GetNextItem(stage);
+		estimationSessions[abilityType].DenyItem(item);
+		return estimationSessions[abilityType].GetNextItem(stage);
 	}
 
 	/// <summary>
 	/// Resets the denied items.
 	/// </summary>
-	/// <param name="a">The AbilityType.</param>
-	public void ResetDeniedItems(AbilityType a) {
-		estimationSessions[a].ResetDeniedItems();
+	/// <param name="abilityType">The AbilityType.</param>
+	public void ResetDeniedItems(AbilityType abilityType) {
+		estimationSessions[abilityType].ResetDeniedItems();
 	}
 
 	/// <summary>
 	/// Records all difficulties
 	/// </summary>
-	/// <param name="a">The AbilityType.</param>
-	public void RecordAllDifficulties(AbilityType a) {
+	/// <param name="abilityType">The AbilityType.</param>
+	public void RecordAllDifficulties(AbilityType abilityType) {
 		// Only the Default ability records difficulties. For any other ability this does nothing.
-		if (a == AbilityType.Default) {
-			estimationSessions[a].RecordAllDifficulties();
+		if (abilityType == AbilityType.Default) {
+			estimationSessions[abilityType].RecordAllDifficulties();
 		}
 	}
 	
 	/// <summary>
 	/// Loads the item window records.
 	/// </summary>
-	/// <param name="a">The AbilityType</param>
-	public void LoadRecords(AbilityType a) {
+	/// <param name="abilityType">The AbilityType</param>
+	public void LoadRecords(AbilityType abilityType) {
 
 		// The cast to int makes the order of AbilityType pick the persisted item window, so
 		// reordering or inserting enum members reads another ability's records.
-		ItemWindow itw = PersistenceAdaptivityManager.Instance.ItemWindows[(int) a];
+		ItemWindow itemWindow = PersistenceAdaptivityManager.Instance.ItemWindows[(int) abilityType];
 		
 		// A window saved without records gets SizeOfItemWindow empty slots, here 5. The array is
 		// stored back on the persisted window, so later saves see the same array.
-		if (itw.ChangeItemRecords == null) {
-			itw.ChangeItemRecords = new ChangeItemRecord[SizeOfItemWindow];
+		if (itemWindow.ChangeItemRecords == null) {
+			itemWindow.ChangeItemRecords = new ChangeItemRecord[SizeOfItemWindow];
 		}
 		
-		estimationSessions[a].LoadItemWindow(itw.ChangeItemRecords);
+		estimationSessions[abilityType].LoadItemWindow(itemWindow.ChangeItemRecords);
 	}
 
 	/// <summary>
@@ -155,8 +155,8 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 		List<EstimationSession> sessions = new List<EstimationSession>();
 		// The keys are copied first because FinishSession removes each entry, and changing the
 		// dictionary while enumerating its own Keys would throw.
-		foreach (AbilityType ab in new List<AbilityType>(estimationSessions.Keys)) {
-			sessions.Add(FinishSession(ab));
+		foreach (AbilityType abilityType in new List<AbilityType>(estimationSessions.Keys)) {
+			sessions.Add(FinishSession(abilityType));
 		}
 		
 		return sessions;
@@ -198,7 +198,7 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 		// When the profile's bool check fails, the session is saved with a null ProfileId.
 		session.ProfileId = profile ? profile.ProfileId : null;
 
-		List<float> diffs = new List<float>();
+		List<float> difficulties = new List<float>();
 		
 		// Estimates are kept on a 1 to 10 scale with normalization on.
 		session.LowerBound = 1;
@@ -211,7 +211,7 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 
 		foreach (AdaptivityItem item in session.ItemPool)
 		{
-			diffs.Add(item.Difficulty);
+			difficulties.Add(item.Difficulty);
 		}
 		
 		// Add throws if this ability already has a session, so the old one must be finished first.
@@ -219,7 +219,7 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 
 		if (Debug.isDebugBuild || Application.isEditor) {
 			SetupAdapativityGraph();
-			graphObject.GetComponentInChildren<GraphWindow>(true).UpdateGraph(diffs);
+			graphObject.GetComponentInChildren<GraphWindow>(true).UpdateGraph(difficulties);
 		}
 		
 		// Stage generation data is taken only from a list of exactly two entries. Any other count
@@ -302,7 +302,7 @@ public class VallelioAdaptivityManager : IAdaptivityManager {
 	}
 	
 
-	public bool SerializeSession(AbilityType a) {
+	public bool SerializeSession(AbilityType abilityType) {
 		throw new NotImplementedException();
 	}
 
