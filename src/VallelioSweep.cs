@@ -27,7 +27,7 @@ public class VallelioSweep
 
     private double sigma0 = 0.15;
     private double my0 = 0.5;
-    private double v2 = 0.25;
+    private double sigmaPerDeltaZ = 0.25;
 
     public VallelioSweep(int maxPhases)
     {
@@ -86,12 +86,12 @@ public class VallelioSweep
     private double CreateFrequencyModulations(double deltaX, double deltaY, double time, double phasorVal, double roughVal, int sweeperNumber)
     {
         // horizontal
-        double a = Freq(deltaX, time, phasorVal);
+        double frequency = Freq(deltaX, time, phasorVal);
 
-        double n = roughVal + a;
+        double modulatedFrequency = roughVal + frequency;
 
         // Each sweeper's sine is attenuated to a tenth.
-        return sineWaves[sweeperNumber].CalculateSignalValue(time, n) * 0.1;
+        return sineWaves[sweeperNumber].CalculateSignalValue(time, modulatedFrequency) * 0.1;
     }
 
     private double CalcSweepVal(double deltaX, double deltaY, double time, double roughVal, int i)
@@ -128,7 +128,7 @@ public class VallelioSweep
         {
             // A negative deltaZ narrows the window: -0.4 gives sigma 0.05. Sigma stays positive
             // only while deltaZ > -0.6.
-            sigma += deltaZ * v2;
+            sigma += deltaZ * sigmaPerDeltaZ;
         }
 
         my = my0;
