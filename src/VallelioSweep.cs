@@ -145,7 +145,7 @@ public class VallelioSweep
 
     private double PhiN(int numberOfPhasor, int maxPhases)
     {
-        return ((double)numberOfPhasor / (double)maxPhases);
+        return ((double)numberOfPhasor / maxPhases);
     }
 
     private double Freq(double deltaX, double time, double phasorValue)
