@@ -345,16 +345,16 @@ public class PersistenceAdaptivityManager : MonoBehaviour
 
         // The profile id is used as the search pattern, so this finds the profile's folder by
         // name, or returns null when none exists.
-        var directoryInfos =
+        var profileDirectory =
             new DirectoryInfo(itemWindowSaveLocation).GetDirectories(SanitizePathGuid(GetIdOfCurrentProfile()))
                 .FirstOrDefault();
 
-        if (directoryInfos is null)
+        if (profileDirectory is null)
         {
             return;
         }
 
-        var abilityDirectories = directoryInfos.GetDirectories();
+        var abilityDirectories = profileDirectory.GetDirectories();
 
         if (abilityDirectories.Length == 0)
         {
