@@ -93,8 +93,8 @@ public class PersistenceAdaptivityManager : MonoBehaviour
         
         itemWindow.AbilityType = estimationSession.AbilityType;
         itemWindow.CurrentAbility = estimationSession.CurrentAbility;
-        // Writes the window back into the array slot, because the slot may have been replaced
-        // earlier.
+        // Writes the window back into the array slot it was read from; the slot already holds
+        // it.
         ItemWindows[(int)estimationSession.AbilityType] = itemWindow;
 
         string directory = Path.Combine(GetDirectory(), itemWindow.AbilityType.ToString());
