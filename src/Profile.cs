@@ -60,7 +60,7 @@ public class Profile : ScriptableObject
 
     /// <summary>
     /// Builds a fresh list on each get, so adding to it never changes the profile; use AddResult
-    /// instead. Order is submarine, time trial, pinata, shell, UFO, not chronological.
+    /// instead. Order is submarine, dart, pinata, shell, UFO, not chronological.
     /// </summary>
     public List<BaseRunData> Results
     {
