@@ -1,10 +1,10 @@
 /// <summary>
-///     Enum that stores all possible choices of the <see cref="BaseChoice{T}" />.
+///     Enum that tells whose position is sent to the <see cref="PDManager" />.
 /// </summary>
 public enum Address
 {
     /// <summary>
-    /// Whether a choice refers to the player or the target.
+    /// Whether a position is the player's or the target's.
     /// </summary>
     Player,
     Target
