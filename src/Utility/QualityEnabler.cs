@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Utility
 {
     /// <summary>
-    /// Will enable the children of this GameObject according to the quality set in GraphicSettingsMenu and the given quality presets.
+    /// Will enable the children of this GameObject according to the quality set in GraphicsSettingsMenu and the given quality presets.
     /// </summary>
     public class QualityEnabler : MonoBehaviour
     {
@@ -20,7 +20,7 @@ namespace Utility
         [Tooltip("Minimum quality at which this GameObject will be active.")]
         private QualityPreset minQuality = QualityPreset.VeryLow;
         [SerializeField]
-        [Tooltip("Minimum quality at which this GameObject will be active.")]
+        [Tooltip("Maximum quality at which this GameObject will be active.")]
         private QualityPreset maxQuality = QualityPreset.Ultra;
 
         /// <summary>
