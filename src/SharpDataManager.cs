@@ -83,7 +83,7 @@ public class SharpDataManager : PDManager
     }
 
     /// <summary>
-    /// Sends volume from the VolumeSlider Script to set masterVolume variable
+    /// Sends the PD volume setting from the AudioManager to set masterVolume variable
     /// </summary>
     /// <param name="volume">Volume value from 0 to 1</param>
     public override void SendVolume(float volume)
