@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Diagnostics;
 using System;
+using CommonModels;
 using Debug = UnityEngine.Debug;
 
 /// <summary>
@@ -288,35 +289,35 @@ public class PersistenceManager : MonoBehaviour
     {
         switch (gameModeNumber)
         {
-            case 1:
+            case (int)GameModes.Submarine:
                 if (!CurrentProfile.HasSeenSubmarineTutorial)
                 {
                     CurrentProfile.HasSeenSubmarineTutorial = true;
                     SaveCurrentProfile();
                 }
                 break;
-            case 2:
+            case (int)GameModes.SubmarineTimeTrial:
                 if (!CurrentProfile.HasSeenDartTutorial)
                 {
                     CurrentProfile.HasSeenDartTutorial = true;
                     SaveCurrentProfile();
                 }
                 break;
-            case 5:
+            case (int)GameModes.Pinata:
                 if (!CurrentProfile.HasSeenPinataTutorial)
                 {
                     CurrentProfile.HasSeenPinataTutorial = true;
                     SaveCurrentProfile();
                 }
                 break;
-            case 42:
+            case (int)GameModes.ShellGame:
                 if (!CurrentProfile.HasSeenShellTutorial)
                 {
                     CurrentProfile.HasSeenShellTutorial = true;
                     SaveCurrentProfile();
                 }
                 break;
-            case 100:
+            case (int)GameModes.UFO:
                 if (!CurrentProfile.HasSeenUfoTutorial)
                 {
                     CurrentProfile.HasSeenUfoTutorial = true;
