@@ -93,8 +93,8 @@ public class PersistenceAdaptivityManager : MonoBehaviour
         
         itemWindow.AbilityType = estimationSession.AbilityType;
         itemWindow.CurrentAbility = estimationSession.CurrentAbility;
-        // Writes the window back into the array slot, because the slot may have been replaced
-        // earlier.
+        // Writes the window back into the array slot it was read from; the slot already holds
+        // it.
         ItemWindows[(int)estimationSession.AbilityType] = itemWindow;
 
         string directory = Path.Combine(GetDirectory(), itemWindow.AbilityType.ToString());
@@ -345,16 +345,16 @@ public class PersistenceAdaptivityManager : MonoBehaviour
 
         // The profile id is used as the search pattern, so this finds the profile's folder by
         // name, or returns null when none exists.
-        var directoryInfos =
+        var profileDirectory =
             new DirectoryInfo(itemWindowSaveLocation).GetDirectories(SanitizePathGuid(GetIdOfCurrentProfile()))
                 .FirstOrDefault();
 
-        if (directoryInfos is null)
+        if (profileDirectory is null)
         {
             return;
         }
 
-        var abilityDirectories = directoryInfos.GetDirectories();
+        var abilityDirectories = profileDirectory.GetDirectories();
 
         if (abilityDirectories.Length == 0)
         {
