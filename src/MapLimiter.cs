@@ -53,9 +53,9 @@ public class MapLimiter : MonoBehaviour
 
         for (int i = 0; i < bandNum; i++)
         {
-            GameObject band = Instantiate(stopBand, stopBandTrans[i].Item1, Quaternion.identity);
+            GameObject band = Instantiate(stopBand, stopBandTrans[i].pos, Quaternion.identity);
             band.transform.SetParent(stopBands.transform);
-            band.transform.eulerAngles = new Vector3(0, stopBandTrans[i].Item2, 0);
+            band.transform.eulerAngles = new Vector3(0, stopBandTrans[i].rotateY, 0);
             band.name = "Stopband" + i;
         }
     }
