@@ -332,7 +332,7 @@ public class Mode2Manager : MonoBehaviour
 
         // check increased difficulty rings
         if (this.increaseRings.Count > 0
-               && (int)this.increaseRings.Peek() == this.Round)
+               && this.increaseRings.Peek() == this.Round)
         {
             this.rings++;
             this.increaseRings.Dequeue();
@@ -342,7 +342,7 @@ public class Mode2Manager : MonoBehaviour
 
         // check increased difficulty pieces
         if (this.increasePieces.Count > 0
-            && (int)this.increasePieces.Peek() == this.Round)
+            && this.increasePieces.Peek() == this.Round)
         {
             this.pieces++;
             this.increasePieces.Dequeue();
@@ -352,7 +352,7 @@ public class Mode2Manager : MonoBehaviour
 
         // check difficulty time
         if (this.ReduceTime.Count > 0
-            && (int)this.ReduceTime.Peek() == this.Round)
+            && this.ReduceTime.Peek() == this.Round)
         {
             this.MaxTime -= this.TimeReduction;
             this.ReduceTime.Dequeue();

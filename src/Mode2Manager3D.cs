@@ -105,7 +105,7 @@ public class Mode2Manager3D : Mode2Manager
         base.LoadDifficulty();
         increaseCubes = new Queue<int>(RunData.IncreaseCubes);
         // A leading 0 starts with the 3x3x3 grid. Peek throws if IncreaseCubes is empty.
-        if ((int)increaseCubes.Peek() == 0)
+        if (increaseCubes.Peek() == 0)
         {
             increaseCubes.Dequeue();
             this.ActivateThreeCubes();
@@ -120,12 +120,12 @@ public class Mode2Manager3D : Mode2Manager
     {
         bool isIncreased = false;
         // Switches to the 3x3x3 grid in the round named at the head of the queue.
-        if (increaseCubes.Count > 0 && (int)increaseCubes.Peek() == Round)
+        if (increaseCubes.Count > 0 && increaseCubes.Peek() == Round)
         {
             ActivateThreeCubes();
             isIncreased = true;
         }
-        if (ReduceTime.Count > 0 && (int)ReduceTime.Peek() == Round)
+        if (ReduceTime.Count > 0 && ReduceTime.Peek() == Round)
         {
             MaxTime -= TimeReduction;
             ReduceTime.Dequeue();
