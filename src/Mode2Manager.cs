@@ -71,14 +71,14 @@ public class Mode2Manager : MonoBehaviour
     {
         get
         {
-            return this.replayTimeRemainingBackingField;
+            return this.replayTimeRemaining;
         }
         set
         {
-            this.replayTimeRemainingBackingField = value;
+            this.replayTimeRemaining = value;
         }
     }
-    private float replayTimeRemainingBackingField;
+    private float replayTimeRemaining;
 
     protected Vector3 ReferenceSize
     {
@@ -94,22 +94,22 @@ public class Mode2Manager : MonoBehaviour
     {
         get
         {
-            return this.roundBackingField;
+            return this.round;
         }
         set
         {
-           this.roundBackingField = value;
+           this.round = value;
         }
     }
-    private int roundBackingField;
+    private int round;
 
     protected float TimeRemaining {
         get {
-            return this.timeRemainingBackingField;
+            return this.timeRemaining;
         }
         set
         {
-            this.timeRemainingBackingField = value;
+            this.timeRemaining = value;
 
             // Setting the time also refreshes the timer fill and label. For example, 2.5 of 5
             // seconds gives a fill of 0.5 and the text "2.5".
@@ -117,7 +117,7 @@ public class Mode2Manager : MonoBehaviour
             this.timer.GetComponentInChildren<TextMeshProUGUI>().text = string.Format("{0:0.0}", this.TimeRemaining);
         }
     }
-    private float timeRemainingBackingField;
+    private float timeRemaining;
 
     protected int Lives
     {
@@ -397,7 +397,7 @@ public class Mode2Manager : MonoBehaviour
         LoadDifficulty();
         pieces = minPieces;
         rings = minRings;
-        ReplayTimeRemaining = this.replayTimeRemainingBackingField;
+        ReplayTimeRemaining = this.replayTimeRemaining;
         Lives = MaxLives;
         TimeRemaining = MaxTime;
         this.AudioManager.GameModeMutedSonification = false;
