@@ -49,7 +49,7 @@ public class SubmarineGameManager : MonoBehaviour
     /// <summary>
     /// Current lives backing field.
     /// </summary>
-    private int livesLeftBackingField;
+    private int livesLeft;
 
     /// <summary>
     /// The amount of lives lost.
@@ -64,7 +64,7 @@ public class SubmarineGameManager : MonoBehaviour
     /// <summary>
     /// The backing field of the CameraCharge.
     /// </summary>
-    private float cameraChargeLeftBackingField;
+    private float cameraChargeLeft;
 
     /// <summary>
     /// A green material.
@@ -147,7 +147,7 @@ public class SubmarineGameManager : MonoBehaviour
     /// <summary>
     /// Backing field for the property IsLightOn.
     /// </summary>
-    private bool isLightOnBackingField;
+    private bool isLightOn;
 
     /// <summary>
     /// If the current item already was answered.
@@ -221,12 +221,12 @@ public class SubmarineGameManager : MonoBehaviour
     {
         get
         {
-            return this.isLightOnBackingField;
+            return this.isLightOn;
         }
 
         set
         {
-            this.isLightOnBackingField = value;
+            this.isLightOn = value;
 
             // If the Axis type is XYZ we enable the skybox stuff.
             if (this.axisType == AxisType.XYZ)
@@ -327,14 +327,14 @@ public class SubmarineGameManager : MonoBehaviour
     {
         get
         {
-            return this.livesLeftBackingField;
+            return this.livesLeft;
         }
 
         set
         {
-            this.livesLeftBackingField = value;
+            this.livesLeft = value;
 
-            this.livesDisplay.CurrentLives = this.livesLeftBackingField;
+            this.livesDisplay.CurrentLives = this.livesLeft;
         }
     }
 
@@ -342,14 +342,14 @@ public class SubmarineGameManager : MonoBehaviour
     {
         get
         {
-            return cameraChargeLeftBackingField;
+            return cameraChargeLeft;
         }
 
         set
         {
             // Negative charge is stored as zero, but the slider receives the raw value. The slider
             // clamps it to its own minimum of 0.
-            cameraChargeLeftBackingField = value < 0 ? 0 : value;
+            cameraChargeLeft = value < 0 ? 0 : value;
 
             // changes the slider value.
             this.cameraChargeSlider.value = value;
