@@ -597,7 +597,7 @@ public class SubmarineGameManager : MonoBehaviour
                     // checkpoint reports exactly one outcome.
                     this.itemAlreadyAnswered = false;
 
-                    Vector3 newOffset = new Vector3((float)nextItem.ItemXCoord, (float)nextItem.ItemYCoord, (float)nextItem.ItemZCoord);
+                    Vector3 newOffset = new Vector3(nextItem.ItemXCoord, nextItem.ItemYCoord, nextItem.ItemZCoord);
 
                     // determine new target and add to the previous target
                     this.Checkpoints[this.NextTarget].transform.position = this.Checkpoints[this.NextTarget - 1].transform.position + newOffset;
@@ -745,8 +745,8 @@ public class SubmarineGameManager : MonoBehaviour
             this.adaptivityManager.InitializeSession(this.abilityType, currentPlayerAbilityValue, this.gen);
 
             // Request items from adaptivity.
-            AdaptivityCheckpoint nextItem = (AdaptivityCheckpoint)this.NextAdaptivityCheckpoint();
-            Vector3 newCheckpointPos = new Vector3((float)nextItem.ItemXCoord, (float)nextItem.ItemYCoord, (float)nextItem.ItemZCoord);
+            AdaptivityCheckpoint nextItem = this.NextAdaptivityCheckpoint();
+            Vector3 newCheckpointPos = new Vector3(nextItem.ItemXCoord, nextItem.ItemYCoord, nextItem.ItemZCoord);
 
             // Place the first checkpoint as requested by the adaptivity system.
             this.Checkpoints[this.NextTarget].transform.position = newCheckpointPos;
