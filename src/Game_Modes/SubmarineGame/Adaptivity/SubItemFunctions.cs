@@ -27,7 +27,7 @@ namespace Game_Modes.SubmarineGame.Adaptivity
             float x = args[(int)ParamIndexes.X];
             float y = args[(int)ParamIndexes.Y];
             float z = args[(int)ParamIndexes.Z];
-            float difficulty = args[(int)ParamIndexes.RADIUSSIZE];
+            float radiusSize = args[(int)ParamIndexes.RADIUSSIZE];
             float xCoord = Math.Abs(x);
             float yCoord = Math.Abs(y);
             float zCoord = Math.Abs(z);
@@ -57,15 +57,15 @@ namespace Game_Modes.SubmarineGame.Adaptivity
 
             // Exact comparisons: only radii of exactly 0.5, 1.5 or 2.5 get the weights 1.25, 1 or
             // 0.75, so a smaller radius rates as harder. Any other radius is left unweighted.
-            if (difficulty == 0.5f)
+            if (radiusSize == 0.5f)
             {
                 return (flatnessCoefficient * (dimDifficulty)) * 1.25f;
             }
-            if (difficulty == 1.5f)
+            if (radiusSize == 1.5f)
             {
                 return (flatnessCoefficient * (dimDifficulty)) * 1f;
             }
-            if (difficulty == 2.5f)
+            if (radiusSize == 2.5f)
             {
                 return (flatnessCoefficient * (dimDifficulty)) * 0.75f;
             }
@@ -79,18 +79,18 @@ namespace Game_Modes.SubmarineGame.Adaptivity
         public static float GuessingProbability(List<float> args)
         {
             int dimensionality = Dimensionality(args);
-            float difficulty = args[(int)ParamIndexes.RADIUSSIZE];
-            if (difficulty == 0.5f)
+            float radiusSize = args[(int)ParamIndexes.RADIUSSIZE];
+            if (radiusSize == 0.5f)
             {
                 // One slice per non-zero axis is guessed: 4 slices on two axes give 1/16, and no
                 // non-zero axes give 1. A slice count of 0 with any non-zero axis gives infinity.
                 return (float)(1 / Math.Pow(args[(int)ParamIndexes.SLICE_COUNT], dimensionality) * 1.25);
             }
-            if (difficulty == 1.5f)
+            if (radiusSize == 1.5f)
             {
                 return (float)(1 / Math.Pow(args[(int)ParamIndexes.SLICE_COUNT], dimensionality)) * 1f;
             }
-            if (difficulty == 2.5f)
+            if (radiusSize == 2.5f)
             {
                 return (float)(1 / Math.Pow(args[(int)ParamIndexes.SLICE_COUNT], dimensionality)) * 0.75f;
             }
