@@ -14,8 +14,8 @@ namespace Game_Modes.SubmarineGame.Adaptivity
     [Serializable]
     public class SubmarineStage : IAdaptivityStage
     {
-        private const int FirstSupportedAbility = 18;
-        private const int LastSupportedAbility = 21;
+        private const int FirstSupportedAbility = (int)AbilityType.SubmarineAxisXYTime;
+        private const int LastSupportedAbility = (int)AbilityType.SubmarineAxisXYZTime;
 
         private readonly bool is3D;
         [SerializeField] private float referenceSize;
