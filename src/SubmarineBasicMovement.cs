@@ -82,11 +82,11 @@ public class SubmarineBasicMovement : MonoBehaviour
             }
             else
             {
-                float testX = horizontal * Time.deltaTime * speed;
-                float testY = vertical * Time.deltaTime * speed;
-                float testZ = depth * Time.deltaTime * speed;
-                this.player.Translate(Vector3.right * testX + Vector3.up * testY + Vector3.forward * testZ);
-                this.submarineGameManager.ChangeSubmarineNotificationMaterial(testX == 0 && testY == 0 && testZ == 0 ? SubmarineNoficationEvent.NotMoving : SubmarineNoficationEvent.Moving);
+                float x = horizontal * Time.deltaTime * speed;
+                float y = vertical * Time.deltaTime * speed;
+                float z = depth * Time.deltaTime * speed;
+                this.player.Translate(Vector3.right * x + Vector3.up * y + Vector3.forward * z);
+                this.submarineGameManager.ChangeSubmarineNotificationMaterial(x == 0 && y == 0 && z == 0 ? SubmarineNoficationEvent.NotMoving : SubmarineNoficationEvent.Moving);
             }
         }
     }
