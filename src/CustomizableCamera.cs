@@ -25,7 +25,7 @@ public class CustomizableCamera : MonoBehaviour
     /// <summary>
     /// The reference to a running turn coroutine doubles as a busy flag.
     /// </summary>
-    public bool IsDoingAnimation => isDoingAnimation != null;
+    public bool IsDoingAnimation => turnCoroutine != null;
 
     // Angles
     private float angleH = 0.0f;
@@ -52,10 +52,10 @@ public class CustomizableCamera : MonoBehaviour
     /// </summary>
     public void ResetLook()
     {
-        if (isDoingAnimation != null)
+        if (turnCoroutine != null)
             return;
 
-        isDoingAnimation = StartCoroutine(MoveCamera(0, 0));
+        turnCoroutine = StartCoroutine(MoveCamera(0, 0));
     }
 
     public void LookAt(Vector3 lookPosition)
@@ -74,12 +74,12 @@ public class CustomizableCamera : MonoBehaviour
 
         // Coroutine MoveCamera(angleHorizontal, angleVertical) is ran to animate the movement of the camera
 
-        if (isDoingAnimation != null)
+        if (turnCoroutine != null)
             return;
-        isDoingAnimation = StartCoroutine(MoveCamera(angleHorizontal, angleVertical));
+        turnCoroutine = StartCoroutine(MoveCamera(angleHorizontal, angleVertical));
     }
     
-    private Coroutine isDoingAnimation;
+    private Coroutine turnCoroutine;
 
     //IEnumerator to move the camera from a current location to a chosen one
     private IEnumerator MoveCamera(float horizontalAngle, float verticalAngle)
@@ -130,7 +130,7 @@ public class CustomizableCamera : MonoBehaviour
         this.angleH = horizontalAngle;
         this.angleV = verticalAngle;
         
-        isDoingAnimation = null;
+        turnCoroutine = null;
     }
     public float GetCurrentPivotMagnitude(Vector3 finalPivotOffset)
     {
@@ -172,7 +172,7 @@ public class CustomizableCamera : MonoBehaviour
     {
         var ingameMenuManager = IngameMenuManager.Instance;
         // Camera input and cursor handling
-        if (isDoingAnimation == null && ingameMenuManager.IsGamePlaying())
+        if (turnCoroutine == null && ingameMenuManager.IsGamePlaying())
         {
             // Mode 1 with a light has different cursor behaviour than other modes and those without the light
             if ((mode1Manager == null) || (mode1Manager != null && mode1Manager.IsLightOn))

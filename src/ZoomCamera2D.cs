@@ -10,12 +10,12 @@ public class ZoomCamera2D : MonoBehaviour
     [SerializeField]
     private Transform theCamera;
 
-    private Coroutine isDoingAnimation = null;
+    private Coroutine zoomCoroutine = null;
     public bool IsDoingAnimation
     {
         get
         {
-            return isDoingAnimation != null;
+            return zoomCoroutine != null;
         }
     }
 
@@ -29,9 +29,9 @@ public class ZoomCamera2D : MonoBehaviour
     /// </summary>
     public void ZoomCamera(float destinationValue)
     {
-        if (isDoingAnimation == null)
+        if (zoomCoroutine == null)
         {
-            isDoingAnimation = StartCoroutine(Zoom(destinationValue));
+            zoomCoroutine = StartCoroutine(Zoom(destinationValue));
         }
     }
 
@@ -61,6 +61,6 @@ public class ZoomCamera2D : MonoBehaviour
         }
 
         // Clearing the handle here lets IsDoingAnimation turn false and new zooms start.
-        isDoingAnimation = null;
+        zoomCoroutine = null;
     }
 }
