@@ -17,7 +17,7 @@ public class MovementCube : MonoBehaviour
     /// </summary>
     private void FixedUpdate()
     {
-        if (movementAllowed && menu.IsGamePlaying())    // Only in pinata
+        if (movementAllowed && menu.IsGamePlaying())
         {
             // Without a Mode2Manager3D on this object, movement never waits for a replay.
             if (mode2Manager3D == null || !mode2Manager3D.IsReplayRunning)
