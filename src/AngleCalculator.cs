@@ -11,11 +11,11 @@ public class AngleCalculator : MonoBehaviour
     /// E.g. 110114° results to 314°, -30° results to 330°, -540° results to 180°
     /// @note max value (FloatMax?) gets not converted, results in >= 0° || <= 360°
     /// </summary>
-    public static float Mod360(float i)
+    public static float Mod360(float angle)
     {
         // C# % keeps the sign of the dividend, for example -30 % 360 = -30, so negative results
         // get 360 added.
-        float mod = i % 360;
+        float mod = angle % 360;
         return mod < 0 ? mod + 360 : mod;
     }
 
