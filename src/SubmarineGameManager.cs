@@ -917,7 +917,7 @@ public class SubmarineGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Delays the execution of until a condition is hit.
+    /// Blocks the movement for one second after a checkpoint is reached.
     /// </summary>
     /// <returns>The click lock release.</returns>
     private IEnumerator PauseControls()
