@@ -110,7 +110,7 @@ public class UfoLight : MonoBehaviour
             meshRenderer.material = originalMaterial;
             ufoAnimator.speed = 10f;
         }
-        (Collider first, float dist) lightttest = (null, float.MaxValue);
+        (Collider first, float dist) wantedHumanEntry = (null, float.MaxValue);
         bool foundWantedHuman = false;
         foreach ((Collider first, float dist) in humansCaughtThisFrame)
         {
@@ -118,7 +118,7 @@ public class UfoLight : MonoBehaviour
             // hold for every human collider.
             if (first.gameObject.transform.parent.parent.gameObject == ufoGameManager.WantedHuman)
             {
-                lightttest = (first, dist);
+                wantedHumanEntry = (first, dist);
                 foundWantedHuman = true;
                 break;
             }
@@ -126,13 +126,13 @@ public class UfoLight : MonoBehaviour
         // The wanted human is pulled out so it can be passed last and the others be judged against
         // its distance.
         if (foundWantedHuman)
-            humansCaughtThisFrame.Remove(lightttest);
+            humansCaughtThisFrame.Remove(wantedHumanEntry);
 
         foreach ((Collider first, float dist) in humansCaughtThisFrame)
         {
             // When the wanted human is caught, only humans farther below the saucer than it are
             // passed on, with the flag set; nearer ones are skipped.
-            if (foundWantedHuman && dist > lightttest.dist)
+            if (foundWantedHuman && dist > wantedHumanEntry.dist)
                 continue;
             ufoGameManager.CatchHuman(first.gameObject.transform.parent.parent.gameObject, foundWantedHuman);
             numSucking--;
@@ -141,7 +141,7 @@ public class UfoLight : MonoBehaviour
         if (foundWantedHuman)
         {
             // The wanted human itself is passed with the flag false.
-            ufoGameManager.CatchHuman(lightttest.first.gameObject.transform.parent.parent.gameObject, false);
+            ufoGameManager.CatchHuman(wantedHumanEntry.first.gameObject.transform.parent.parent.gameObject, false);
             numSucking--;
         }
         humansCaughtThisFrame.Clear();
