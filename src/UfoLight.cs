@@ -130,8 +130,8 @@ public class UfoLight : MonoBehaviour
 
         foreach ((Collider first, float dist) in humansCaughtThisFrame)
         {
-            // When the wanted human is caught, only humans farther below the saucer than it are
-            // passed on, with the flag set; nearer ones are skipped.
+            // When the wanted human is caught, only humans no farther below the saucer than it are
+            // passed on, with the flag set; farther ones are skipped.
             if (foundWantedHuman && dist > wantedHumanEntry.dist)
                 continue;
             ufoGameManager.CatchHuman(first.gameObject.transform.parent.parent.gameObject, foundWantedHuman);
