@@ -409,7 +409,7 @@ public class UfoGameManager : MonoBehaviour
     private void GameOver()
     {
         float highScore = PersistenceManager.Instance.GetHighScoreForCurrentProfile(runData);
-        float personalHighScore = PersistenceManager.Instance.GetHighScore(runData);
+        float globalHighScore = PersistenceManager.Instance.GetHighScore(runData);
 
         if (runData.IsAdaptivityEnabled)
         {
@@ -438,7 +438,7 @@ public class UfoGameManager : MonoBehaviour
         }
         else if (caughtHumans > highScore)
         {
-            if (caughtHumans > personalHighScore)
+            if (caughtHumans > globalHighScore)
             {
                 highScoreText = LanguageHelper.GetText("game_HighScoreNew");
             }
