@@ -5,21 +5,21 @@ public class UfoItemFunctions
 	public float HumanDifficulty(List<float> parameters)
     {
 		float humansCount = parameters [0];
-		float farDistanceCorrectnessWeight = parameters [1];
-		float humansToCheckCount = parameters [2];
+		float xDistance = parameters [1];
+		float zDistance = parameters [2];
 		// Parameter indexes are fixed by the caller's layout; index 8 is read before 3 and 4.
-		float noGraphicsTogglesDone = parameters [8];
-		float colorGraphicsNotTurned = parameters [3];
-		float triageAction = parameters [4];
-        float ignoreColor = parameters[7];
+		float humanDistance = parameters [8];
+		float degree = parameters [3];
+		float blocks = parameters [4];
+        float hideDistanceText = parameters[7];
 
         // The sum below 100 must be nonzero, or the result is infinite.
-        float first = 100 / (noGraphicsTogglesDone + humansCount * 0.5f + triageAction * 0.5f) + 1 * ignoreColor;
+        float first = 100 / (humanDistance + humansCount * 0.5f + blocks * 0.5f) + 1 * hideDistanceText;
 
-        float second = parameters[6];
+        float colorRatio = parameters[6];
 
-        // Example: sum 20, ignoreColor 1, parameters[6] 2 gives first 6, value 16, result 8.
-        float value = first + second * 5;
+        // Example: sum 20, hideDistanceText 1, colorRatio 2 gives first 6, value 16, result 8.
+        float value = first + colorRatio * 5;
 
 
         return value * 0.5f;
@@ -28,7 +28,7 @@ public class UfoItemFunctions
 	public float HumanDiscriminatingPower(List<float> parameters)
     {
 		float humansCount = parameters [0];
-		float colorGraphicsNotTurned = parameters [4];
+		float blocks = parameters [4];
 
 		// Always returns the manager's default power; parameters are read but not used.
 		return VallelioAdaptivityManager.Instance.DefaultDiscriminationPower;
