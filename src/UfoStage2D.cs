@@ -392,7 +392,7 @@ public class UfoStage2D : IAdaptivityStage
 
                 
                  int x = -1;
-                 int y = -1;
+                 int z = -1;
 
                 
                     //wenn mesh spawned ist
@@ -401,7 +401,7 @@ public class UfoStage2D : IAdaptivityStage
                         // Position is cut to whole units, e.g. 3.9 becomes 3, before distances are
                         // taken.
                         x = (int)item.SpawnPosition.x;
-                        y = (int)item.SpawnPosition.z;
+                        z = (int)item.SpawnPosition.z;
 
                     }
                     
@@ -409,7 +409,7 @@ public class UfoStage2D : IAdaptivityStage
                     else{
                         
                         x = (int) item.Reference.position.x;
-                        y = (int) item.Reference.position.z;
+                        z = (int) item.Reference.position.z;
                     }
                 
 
@@ -428,13 +428,13 @@ public class UfoStage2D : IAdaptivityStage
                     parameter[(int)Ufo2DStageParamIndices.HUMAN_COUNT] = items.Count;
 
                     float delta_x = Mathf.Abs(x - pl.x);
-                    float z = Mathf.Abs(y - pl.z);
+                    float delta_z = Mathf.Abs(z - pl.z);
                     parameter[(int)Ufo2DStageParamIndices.X_DISTANCE] = delta_x;
 
-                    parameter[(int)Ufo2DStageParamIndices.Z_DISTANCE] = z;
+                    parameter[(int)Ufo2DStageParamIndices.Z_DISTANCE] = delta_z;
                     parameter[(int)Ufo2DStageParamIndices.DEGREE] = 0;
                     parameter[(int)Ufo2DStageParamIndices.BLOCKS] = cityBlockPositions.Length;
-                    parameter[(int)Ufo2DStageParamIndices.HUMAN_DISTANCE] = Vector2.Distance(new Vector2(x, y),new Vector2(pl.x,pl.z));
+                    parameter[(int)Ufo2DStageParamIndices.HUMAN_DISTANCE] = Vector2.Distance(new Vector2(x, z),new Vector2(pl.x,pl.z));
 
                     // Share of this colour in the crowd, e.g. 6 red of 30 humans gives 0.2.
                     // Division by zero gives NaN or infinity when humanCount is 0.
