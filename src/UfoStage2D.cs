@@ -395,7 +395,7 @@ public class UfoStage2D : IAdaptivityStage
                  int z = -1;
 
                 
-                    //wenn mesh spawned ist
+                    // Until the human is spawned its spawn position is used, then its current one.
                     if (item.Reference == null)
                     {
                         // Position is cut to whole units, e.g. 3.9 becomes 3, before distances are
