@@ -45,20 +45,20 @@ public class StageGeneratorUfo2D : AdaptivityCore.IStageGenerator
 			selectedHumans.RemoveAt(index);
 
             // Relies on the distribution's key order matching selectedHumans order.
-            string colorNameToReport = runData.HumanColorDistribution.ElementAt(index).Key;
-            int countToReport = runData.HumanColorDistribution[colorNameToReport];
-			runData.HumanColorDistribution[colorNameToReport] = 0;
+            string droppedColorName = runData.HumanColorDistribution.ElementAt(index).Key;
+            int countToSpread = runData.HumanColorDistribution[droppedColorName];
+			runData.HumanColorDistribution[droppedColorName] = 0;
 
             // Counts are spread one per remaining colour from the last back until none is left;
             // with 7 and 3 colours left, the last gets 3 and the others 2.
-            while (countToReport > 0)
+            while (countToSpread > 0)
             {
-                for(int j = selectedHumans.Count - 1; j >= 0 && countToReport > 0; j--)
+                for(int j = selectedHumans.Count - 1; j >= 0 && countToSpread > 0; j--)
                 {
                     string key = runData.HumanColorDistribution.ElementAt(j).Key;
                     runData.HumanColorDistribution[key]++;
 
-                    countToReport--;
+                    countToSpread--;
                 }
             }
 		}
