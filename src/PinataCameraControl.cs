@@ -37,7 +37,7 @@ public class PinataCameraControl : MonoBehaviour
     private Transform transformToFollow;
     private bool reverse;
     private Vector3 startPostion;
-    private Vector3 startRotation;
+    private Vector3 startLookAt;
 
     /// <summary>
     /// Start switch to third person view, looking at given target
@@ -194,7 +194,7 @@ public class PinataCameraControl : MonoBehaviour
             thirdPersonCamera.enabled = true;
             startPostion = firstPersonCamera.transform.position;
             // This is a point one unit ahead of the camera, used as the look target to blend from.
-            startRotation = startPostion + firstPersonCamera.transform.forward;
+            startLookAt = startPostion + firstPersonCamera.transform.forward;
 
             if (reverse)
             {
@@ -204,7 +204,7 @@ public class PinataCameraControl : MonoBehaviour
             else
             {
                 thirdPersonCamera.transform.position = startPostion;
-                thirdPersonCamera.transform.forward = startRotation;
+                thirdPersonCamera.transform.forward = startLookAt;
             }
         }
 
@@ -212,7 +212,7 @@ public class PinataCameraControl : MonoBehaviour
         SwitchAnimationProgress = Mathf.Min(SwitchAnimationProgress + Time.deltaTime, cameraSwitchCurve[cameraSwitchCurve.length - 1].time);
         float animationFactor = cameraSwitchCurve.Evaluate(reverse ? cameraSwitchCurve[cameraSwitchCurve.length - 1].time - SwitchAnimationProgress : SwitchAnimationProgress);
         thirdPersonCamera.transform.position = Vector3.Lerp(startPostion, endPosition, animationFactor);
-        thirdPersonCamera.transform.LookAt(Vector3.Lerp(startRotation, lookAt, animationFactor));
+        thirdPersonCamera.transform.LookAt(Vector3.Lerp(startLookAt, lookAt, animationFactor));
 
         if (SwitchAnimationProgress >= cameraSwitchCurve[cameraSwitchCurve.length - 1].time)
         {
@@ -243,7 +243,7 @@ public class PinataCameraControl : MonoBehaviour
             Camera fokusCamera = activeCamera == 0 ? firstPersonCamera : thirdPersonCamera;
             // On a returning focus the earlier start look point is kept so the camera ends where
             // it started.
-            startRotation = reverse ? startRotation : fokusCamera.transform.position + fokusCamera.transform.forward;
+            startLookAt = reverse ? startLookAt : fokusCamera.transform.position + fokusCamera.transform.forward;
             if (reverse)
             {
                 fokusCamera.transform.LookAt(lookAt);
@@ -257,11 +257,11 @@ public class PinataCameraControl : MonoBehaviour
 
         if (activeCamera == 0)
         {
-            firstPersonCamera.transform.LookAt(Vector3.Lerp(startRotation, lookAt, animationFactor));
+            firstPersonCamera.transform.LookAt(Vector3.Lerp(startLookAt, lookAt, animationFactor));
         }
         else if (activeCamera == 1)
         {
-            thirdPersonCamera.transform.LookAt(Vector3.Lerp(startRotation, lookAt, animationFactor));
+            thirdPersonCamera.transform.LookAt(Vector3.Lerp(startLookAt, lookAt, animationFactor));
         }
 
         if (FocusAnimationProgress >= cameraFocusCurve[cameraFocusCurve.length - 1].time)
