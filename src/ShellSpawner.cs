@@ -237,13 +237,12 @@ public class ShellSpawner : MonoBehaviour
     public void Swap(ShellBehaviour a, ShellBehaviour b)
     {
         // Only grid slots are exchanged. The shells' transforms are not moved here.
-        ShellBehaviour swap_of_a = a;
         (int ix, int iy, int iz) = GetShellIndex(a);
         (int ix_b, int iy_b, int iz_b) = GetShellIndex(b);
         // Both indices come from the array before either write, so the second lookup is not
         // disturbed by the first.
         Shells[ix, iy, iz] = b;
-        Shells[ix_b, iy_b, iz_b] = swap_of_a;
+        Shells[ix_b, iy_b, iz_b] = a;
     }
 
     /// <summary>
