@@ -344,8 +344,8 @@ public class ShellSpawner : MonoBehaviour
             return null;
         }
 
-        // && binds tighter than |, so this reads (nextTable == tableXY && X > 5) | Y > 5. A Y
-        // count above 5 alone therefore always selects the large XY table.
+        // | binds tighter than &&, so this reads nextTable == tableXY && (X > 5 | Y > 5): the
+        // large variant of the chosen plane is taken when either of its counts is above 5.
         if (nextTable == tableXY && numShellsX > 5 | numShellsY > 5)
         {
             nextTable = tableLargeXY;
