@@ -147,12 +147,12 @@ public class ShellShuffler : MonoBehaviour
     private ShellBehaviour GetShellwithNut()
     {
         var shells = ShellSpawner.Instance.Shells;
-        var length0 = shells.GetUpperBound(0);
-        var length1 = shells.GetUpperBound(1);
-        var length2 = shells.GetUpperBound(2);
-        for (var x = shells.GetLowerBound(0); x <= length0; x++)
-        for (var y = shells.GetLowerBound(1); y <= length1; y++)
-        for (var z = shells.GetLowerBound(2); z <= length2; z++)
+        var lastX = shells.GetUpperBound(0);
+        var lastY = shells.GetUpperBound(1);
+        var lastZ = shells.GetUpperBound(2);
+        for (var x = shells.GetLowerBound(0); x <= lastX; x++)
+        for (var y = shells.GetLowerBound(1); y <= lastY; y++)
+        for (var z = shells.GetLowerBound(2); z <= lastZ; z++)
         {
             var shell = shells[x, y, z];
             if (shell.Nut != null)
