@@ -25,7 +25,7 @@ public class PinataStage : IAdaptivityStage
 
     /// <summary>
     /// Value representing where the pinata should start.<br />
-    /// Value can be between -1 and 1 where 1 is the centre.
+    /// Value can be between -1 and 1 where 0 is the centre.
     /// </summary>
     public float TargetValue { get; set; }
     /// <summary>
