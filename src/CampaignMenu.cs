@@ -342,17 +342,17 @@ public class CampaignMenu : Menu
         foreach (var node in nodes)
         {
             //All it's prerequisties
-            foreach (var prerequisites in node.Prerequisites)
+            foreach (var prerequisite in node.Prerequisites)
             {
                 //And construct the name of the line based on their IDS
-                string nameOfLine = string.Format("{0}-{1}", prerequisites.Id, node.Id);
+                string nameOfLine = string.Format("{0}-{1}", prerequisite.Id, node.Id);
 
                 //Set the starting position to be the prerequisty node
                 Vector3 startingPosition = new Vector3
                 {
-                    x = prerequisites.transform.position.x,
-                    y = prerequisites.transform.position.y,
-                    z = prerequisites.transform.position.z
+                    x = prerequisite.transform.position.x,
+                    y = prerequisite.transform.position.y,
+                    z = prerequisite.transform.position.z
                 };
 
                 //And the ending position to be the node itself
@@ -364,21 +364,21 @@ public class CampaignMenu : Menu
                 };
 
                 //Spawn the line gameobject
-                GameObject temp = DrawMeshes.DrawUILine(nameOfLine, startingPosition, endPosition, 4f, linesParent);
-                RectTransform temp2 = temp.GetComponent<RectTransform>();
+                GameObject lineObject = DrawMeshes.DrawUILine(nameOfLine, startingPosition, endPosition, 4f, linesParent);
+                RectTransform lineTransform = lineObject.GetComponent<RectTransform>();
 
                 //Fix the scaling
-                temp2.localScale = new Vector3(temp2.localScale.x, 1f, 1f);
+                lineTransform.localScale = new Vector3(lineTransform.localScale.x, 1f, 1f);
 
                 //Change the line color based on the status of the node
-                Image lineImage = temp.GetComponent<Image>();
+                Image lineImage = lineObject.GetComponent<Image>();
 
                 // Line color depends on the prerequisite: it turns white once the level it starts
                 // from is completed.
-                ChangeLineColor(lineImage, prerequisites);
+                ChangeLineColor(lineImage, prerequisite);
 
                 //Check if the prereq is from the tutorial - we need to keep track of those to change their colors
-                if (prerequisites.Id == 0)
+                if (prerequisite.Id == 0)
                 {
                     // Lines leaving the tutorial are kept so FixLineColorsAfterTutorial can whiten
                     // them after the tutorial ends.
@@ -437,7 +437,7 @@ public class CampaignMenu : Menu
         Dictionary<int, List<CampaignNodeHelper>> nodesPerLineCreators = new Dictionary<int, List<CampaignNodeHelper>>();
 
         //We create temporary variables for each node, so we can link the next teams up
-        CampaignNodeHelper tutorialNodeTemp = new CampaignNodeHelper()
+        CampaignNodeHelper tutorialNode = new CampaignNodeHelper()
         {
             Id = 0,
             Prerequisites = new List<CampaignNodeHelper>()
@@ -447,7 +447,7 @@ public class CampaignMenu : Menu
             NodePosition = NodePosition.MIDDLE
         };
 
-        CampaignNodeHelper campaign321Node = new CampaignNodeHelper()
+        CampaignNodeHelper campaignDoneNode = new CampaignNodeHelper()
         {
             Id = 130,
             Prerequisites = new List<CampaignNodeHelper>()
@@ -462,7 +462,7 @@ public class CampaignMenu : Menu
             Id = 10,
             Prerequisites = new List<CampaignNodeHelper>()
             {
-                tutorialNodeTemp
+                tutorialNode
             },
             RunDataToLoad = new PinataRunData()
             {
@@ -477,7 +477,7 @@ public class CampaignMenu : Menu
             Id = 20,
             Prerequisites = new List<CampaignNodeHelper>()
             {
-                tutorialNodeTemp
+                tutorialNode
             },
             RunDataToLoad = new PinataRunData()
             {
@@ -492,7 +492,7 @@ public class CampaignMenu : Menu
             Id = 30,
             Prerequisites = new List<CampaignNodeHelper>()
             {
-                tutorialNodeTemp
+                tutorialNode
             },
             RunDataToLoad = new PinataRunData()
             {
@@ -665,30 +665,30 @@ public class CampaignMenu : Menu
         };
 
         //Set navigation for every node
-        tutorialNodeTemp.LeftNode = campaign321Node;
+        tutorialNode.LeftNode = campaignDoneNode;
         // The tutorial has nothing to its right and no row above; left leads to the hidden 130
         // node.
-        tutorialNodeTemp.RightNode = null;
-        tutorialNodeTemp.DownNode = pinataXNode;
-        tutorialNodeTemp.UpNode = null;
+        tutorialNode.RightNode = null;
+        tutorialNode.DownNode = pinataXNode;
+        tutorialNode.UpNode = null;
 
-        campaign321Node.LeftNode = null;
-        campaign321Node.RightNode = tutorialNodeTemp;
-        campaign321Node.DownNode = null;
-        campaign321Node.UpNode = null;
+        campaignDoneNode.LeftNode = null;
+        campaignDoneNode.RightNode = tutorialNode;
+        campaignDoneNode.DownNode = null;
+        campaignDoneNode.UpNode = null;
 
         pinataYNode.LeftNode = null;
         pinataYNode.RightNode = pinataXNode;
         pinataYNode.DownNode = shellGameYNode;
-        pinataYNode.UpNode = tutorialNodeTemp;
+        pinataYNode.UpNode = tutorialNode;
         pinataXNode.LeftNode = pinataYNode;
         pinataXNode.RightNode = pinataZNode;
         pinataXNode.DownNode = shellGameXNode;
-        pinataXNode.UpNode = tutorialNodeTemp;
+        pinataXNode.UpNode = tutorialNode;
         pinataZNode.LeftNode = pinataXNode;
         pinataZNode.RightNode = null;
         pinataZNode.DownNode = shellGameZNode;
-        pinataZNode.UpNode = tutorialNodeTemp;
+        pinataZNode.UpNode = tutorialNode;
 
         shellGameYNode.LeftNode = null;
         shellGameYNode.RightNode = shellGameXNode;
@@ -746,7 +746,7 @@ public class CampaignMenu : Menu
         // on screen.
         nodesPerLineCreators.Add(id++, new List<CampaignNodeHelper>()
         {
-            campaign321Node, tutorialNodeTemp
+            campaignDoneNode, tutorialNode
 
             });
         nodesPerLineCreators.Add(id++, new List<CampaignNodeHelper>()
