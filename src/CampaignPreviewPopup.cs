@@ -31,15 +31,15 @@ public class CampaignPreviewPopup : MonoBehaviour
         // Listeners run first, while the node and its canvas still exist.
         OnClosePopup();
 
-        Canvas givenCanvas = this.associatedNode.gameObject.GetComponent<Canvas>();
+        Canvas nodeCanvas = this.associatedNode.gameObject.GetComponent<Canvas>();
         // Sorting override is turned off before the canvas is destroyed so the node returns to
         // normal draw order.
-        givenCanvas.overrideSorting = false;
+        nodeCanvas.overrideSorting = false;
         // Focus returns to the node so controller navigation carries on from it.
         EventSystem.current.SetSelectedGameObject(this.associatedNode.gameObject);
 
         //Destroy the canvas (important) and call the method on the node script also
-        GameObject.Destroy(givenCanvas);
+        GameObject.Destroy(nodeCanvas);
         this.associatedNode.GetComponent<Node>().ResetNodeAfterPopupDestroy();
 
         //Destroy the popup
@@ -84,13 +84,13 @@ public class CampaignPreviewPopup : MonoBehaviour
 
         // Only XYZ runs use scenes with the "3D-" prefix, for example "3D-Game1"; others give
         // names like "Game5".
-        string sceneToLoad = gameManager.RunDataToLoad.AxisType == AxisType.XYZ ? "3D-" : "";
+        string scenePrefix = gameManager.RunDataToLoad.AxisType == AxisType.XYZ ? "3D-" : "";
 
-        this.transform.parent.GetComponentInChildren<TransitionManager>().TransitionToNewScene(string.Format("{0}Game{1}", sceneToLoad, gameManager.RunDataToLoad.GameModeNumber), true);
+        this.transform.parent.GetComponentInChildren<TransitionManager>().TransitionToNewScene(string.Format("{0}Game{1}", scenePrefix, gameManager.RunDataToLoad.GameModeNumber), true);
     }
 
     /// <summary>
-    /// Overridden method to show the cheat sheets and the start button
+    /// Shows the cheat sheets without the start button
     /// </summary>
     public void ShowCheatSheets()
     {
