@@ -145,9 +145,9 @@ public class Node : MonoBehaviour
             // node sits half a node height from the viewport's reference point.
             Canvas.ForceUpdateCanvases();
             RectTransform content = cm.Content;
-            float itemHeight = cm.HeightOfNodes / 2f;
+            float halfNodeHeight = cm.HeightOfNodes / 2f;
             Vector2 offset = (Vector2)content.transform.parent.InverseTransformPoint(content.transform.position) - (Vector2)content.transform.parent.InverseTransformPoint(transform.position);
-            content.anchoredPosition = new Vector2(content.anchoredPosition.x, offset.y - itemHeight);
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, offset.y - halfNodeHeight);
         }
     }
 
@@ -229,16 +229,14 @@ public class Node : MonoBehaviour
     private void Awake()
     {
         button = GetComponent<Button>();
-        PersistenceManager PersistenceManagerInstance = PersistenceManager.Instance;
         // Subscribed in Awake and removed in OnDestroy so destroyed nodes are not refreshed by the
         // persistent manager.
-        PersistenceManagerInstance.OnCompletedLevelsUpdated += UpdateAvailabilityDisplay;
+        PersistenceManager.Instance.OnCompletedLevelsUpdated += UpdateAvailabilityDisplay;
     }
 
     private void OnDestroy()
     {
-        PersistenceManager PersistenceManagerInstance = PersistenceManager.Instance;
-        PersistenceManagerInstance.OnCompletedLevelsUpdated -= UpdateAvailabilityDisplay;
+        PersistenceManager.Instance.OnCompletedLevelsUpdated -= UpdateAvailabilityDisplay;
     }
 
     private void UpdateAvailabilityDisplay()
