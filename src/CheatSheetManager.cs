@@ -113,7 +113,7 @@ public partial class CheatSheetManager : Menu
         }
 
         // Scene names follow "Game<n>" or "3D-Game<n>"; mode 42 never takes the prefix even on the
-        // XYZ axis. For example, mode 3 on XYZ loads "3D-Game3".
+        // XYZ axis. For example, mode 1 on XYZ loads "3D-Game1".
         var threeD = "";
         if (GameManager.Instance.RunDataToLoad.GameModeNumber != 42 && GameManager.Instance.RunDataToLoad.AxisType == AxisType.XYZ)
         {
@@ -345,12 +345,12 @@ public partial class CheatSheetManager : Menu
         previousButton.interactable = true;
         startButton.interactable = false;
         startButton.GetComponent<Image>().color = new Color32(100, 100, 100, 128);
-        var selectableBackButtonOnStart = backButton.navigation;
-        selectableBackButtonOnStart.selectOnUp = previousButton;
-        selectableBackButtonOnStart.selectOnDown = null;
-        selectableBackButtonOnStart.selectOnRight = nextButton;
-        selectableBackButtonOnStart.selectOnLeft = null;
-        backButton.navigation = selectableBackButtonOnStart;
+        var selectableBack = backButton.navigation;
+        selectableBack.selectOnUp = previousButton;
+        selectableBack.selectOnDown = null;
+        selectableBack.selectOnRight = nextButton;
+        selectableBack.selectOnLeft = null;
+        backButton.navigation = selectableBack;
 
         UpdateNavigationAndDisplay();
     }
