@@ -269,43 +269,41 @@ public class ControlsMenu : Menu
         saveNavigation.selectOnUp = secondaryColumn.Last();
         saveAndQuitButton.navigation = saveNavigation;
 
-        // The loop assigns the Navigation built as primaryNavigation to secondaryColumn[i], and
-        // secondaryNavigation to primaryColumn[i].
         for (int i = 0; i < primaryColumn.Count; i++)
         {
-            Navigation primaryNavigation = new Navigation();
-            primaryNavigation.mode = Navigation.Mode.Explicit;
+            Navigation secondaryNavigation = new Navigation();
+            secondaryNavigation.mode = Navigation.Mode.Explicit;
 
-            primaryNavigation.selectOnLeft = primaryColumn[i];
-            primaryNavigation.selectOnRight = scrollbar;
+            secondaryNavigation.selectOnLeft = primaryColumn[i];
+            secondaryNavigation.selectOnRight = scrollbar;
 
             // The first row goes up to the scrollbar; the last goes down to Save (this column) or
             // Reset (the other column).
-            primaryNavigation.selectOnUp = i > 0 ? secondaryColumn[i - 1] : scrollbar;
-            primaryNavigation.selectOnDown = i < secondaryColumn.Count - 1 ? secondaryColumn[i + 1] : saveAndQuitButton;
+            secondaryNavigation.selectOnUp = i > 0 ? secondaryColumn[i - 1] : scrollbar;
+            secondaryNavigation.selectOnDown = i < secondaryColumn.Count - 1 ? secondaryColumn[i + 1] : saveAndQuitButton;
 
             // A single-Selectable row gets only one Navigation, and its left link then points to
             // itself.
             if (primaryColumn[i] == secondaryColumn[i])//because keyboard toggle has only one keybinding
             {
-                primaryNavigation.selectOnRight = scrollbar;
-                secondaryColumn[i].navigation = primaryNavigation;
+                secondaryNavigation.selectOnRight = scrollbar;
+                secondaryColumn[i].navigation = secondaryNavigation;
             }
             else
             {
-                secondaryColumn[i].navigation = primaryNavigation;
+                secondaryColumn[i].navigation = secondaryNavigation;
 
-                Navigation secondaryNavigation = new Navigation();
+                Navigation primaryNavigation = new Navigation();
 
-                secondaryNavigation.mode = Navigation.Mode.Explicit;
+                primaryNavigation.mode = Navigation.Mode.Explicit;
 
-                secondaryNavigation.selectOnLeft = null;
-                secondaryNavigation.selectOnRight = secondaryColumn[i];
+                primaryNavigation.selectOnLeft = null;
+                primaryNavigation.selectOnRight = secondaryColumn[i];
 
-                secondaryNavigation.selectOnUp = i > 0 ? primaryColumn[i - 1] : scrollbar;
-                secondaryNavigation.selectOnDown = i < primaryColumn.Count - 1 ? primaryColumn[i + 1] : resetToDefaultButton;
+                primaryNavigation.selectOnUp = i > 0 ? primaryColumn[i - 1] : scrollbar;
+                primaryNavigation.selectOnDown = i < primaryColumn.Count - 1 ? primaryColumn[i + 1] : resetToDefaultButton;
 
-                primaryColumn[i].navigation = secondaryNavigation;
+                primaryColumn[i].navigation = primaryNavigation;
             }
         }
     }
