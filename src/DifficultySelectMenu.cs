@@ -71,9 +71,9 @@ public class DifficultySelectMenu : Menu
                     // Finds the position of the current run data value inside its "Values" list by
                     // comparing ToString output, so the dropdown index lines up with the option
                     // built from the same list.
-                    var enumerator = propertyValues[i].GetValue(gameManager.RunDataToLoad);
+                    var values = propertyValues[i].GetValue(gameManager.RunDataToLoad);
                     int j = 0;
-                    foreach (var value in (System.Collections.IEnumerable)enumerator)
+                    foreach (var value in (System.Collections.IEnumerable)values)
                     {
                         if (value.ToString() == property[i].GetValue(gameManager.RunDataToLoad).ToString())
                         {
@@ -125,36 +125,36 @@ public class DifficultySelectMenu : Menu
         // The dropdown choices are committed before the mode checks, so a detour to the cheat
         // sheet still keeps them in the run data.
         LoadPropertySettings();
-        Profile Profile = PersistenceManager.Instance.CurrentProfile;
+        Profile profile = PersistenceManager.Instance.CurrentProfile;
         int modeNumber = gameManager.RunDataToLoad.GameModeNumber;
 
         // Modes 1, 2, 5, 42 and 100 each open the cheat sheet once per profile until its tutorial
         // is marked seen; the start button shown there continues the run.
-        if (modeNumber == 1 && !Profile.HasSeenSubmarineTutorial)
+        if (modeNumber == 1 && !profile.HasSeenSubmarineTutorial)
         {
             CheatSheetManager.ShowStartButton = true;
             ChangeMenu(MenuType.CheatSheetsView);
             return;
         }
-        else if (modeNumber == 2 && !Profile.HasSeenDartTutorial)
+        else if (modeNumber == 2 && !profile.HasSeenDartTutorial)
         {
             CheatSheetManager.ShowStartButton = true;
             ChangeMenu(MenuType.CheatSheetsView);
             return;
         }
-        else if (modeNumber == 5 && !Profile.HasSeenPinataTutorial)
+        else if (modeNumber == 5 && !profile.HasSeenPinataTutorial)
         {
             CheatSheetManager.ShowStartButton = true;
             ChangeMenu(MenuType.CheatSheetsView);
             return;
         }
-        else if (modeNumber == 42 && !Profile.HasSeenShellTutorial)
+        else if (modeNumber == 42 && !profile.HasSeenShellTutorial)
         {
             CheatSheetManager.ShowStartButton = true;
             ChangeMenu(MenuType.CheatSheetsView);
             return;
         }
-        else if (modeNumber == 100 && !Profile.HasSeenUfoTutorial)
+        else if (modeNumber == 100 && !profile.HasSeenUfoTutorial)
         {
             CheatSheetManager.ShowStartButton = true;
             ChangeMenu(MenuType.CheatSheetsView);
@@ -164,7 +164,7 @@ public class DifficultySelectMenu : Menu
         {
             string worldType = "";
             // Scene names are "Game" plus the mode number, with a "3D-" prefix for XYZ axes; mode
-            // 42 always uses the plain scene, e.g. mode 5 with XYZ loads "3D-Game5".
+            // 42 always uses the plain scene, e.g. mode 1 with XYZ loads "3D-Game1".
             if (gameManager.RunDataToLoad.GameModeNumber != 42 && gameManager.RunDataToLoad.AxisType == AxisType.XYZ)
                 worldType = "3D-";
 
@@ -184,9 +184,9 @@ public class DifficultySelectMenu : Menu
             {
                 if (property[i].Name.EndsWith(propertyText))
                 {
-                    var enumerator = propertyValues[i].GetValue(gameManager.RunDataToLoad);
+                    var values = propertyValues[i].GetValue(gameManager.RunDataToLoad);
                     int j = 0;
-                    foreach (var value in (System.Collections.IEnumerable)enumerator)
+                    foreach (var value in (System.Collections.IEnumerable)values)
                     {
                         if (dropdownMenu.value == j)
                         {
