@@ -38,14 +38,14 @@ public class HandleSizer : MonoBehaviour {
         handleTransform = handleArea.transform.GetChild(0).GetComponent<RectTransform>();
         sliderTransform = GetComponent<RectTransform>();
         pinataManager = PinataGameManager.Instance;
-        StartCoroutine(WaitForAndOfIntroAndEnableUI());
+        StartCoroutine(WaitForEndOfIntroAndEnableUI());
     }
 
     /// <summary>
     /// Hides every child image until the game reaches Select, then waits one more frame before
     /// showing them again.
     /// </summary>
-    private System.Collections.IEnumerator WaitForAndOfIntroAndEnableUI() {
+    private System.Collections.IEnumerator WaitForEndOfIntroAndEnableUI() {
         foreach (Image image in this.transform.GetComponentsInChildren<Image>()) {
             image.enabled = false;
         }
@@ -73,8 +73,8 @@ public class HandleSizer : MonoBehaviour {
             handleTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sliderWidth - padding);
 
         } else if (axis == Axis.Y) {
-            float sliderWidth = sliderTransform.rect.height * Percentage;
-            handleTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, sliderWidth - padding);
+            float sliderHeight = sliderTransform.rect.height * Percentage;
+            handleTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, sliderHeight - padding);
         }
 
     }
