@@ -44,19 +44,18 @@ public class HighScoreMenu : Menu
 
         foreach (var gameMode in gameModes)
         {
-            GameObject setPositionButton = Instantiate(nonScalingButton);
-            highScoreButtons.Add(setPositionButton);
-            setPositionButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = gameMode.Key.GameModeName;
+            GameObject modeButton = Instantiate(nonScalingButton);
+            highScoreButtons.Add(modeButton);
+            modeButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = gameMode.Key.GameModeName;
             // The mode button goes straight to difficulties with no level name, so runs of every
             // level are listed together.
-            setPositionButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, null, gameMode.Key.GameModeNumber));
-            setPositionButton.transform.SetParent(highScoreMenuContent.transform, false);
+            modeButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, null, gameMode.Key.GameModeNumber));
+            modeButton.transform.SetParent(highScoreMenuContent.transform, false);
         }
     }
 
     /// <summary>
-    /// Not called from the code shown here, so the level step is never reached from the mode
-    /// buttons.
+    /// Nothing calls this, so the level step is never reached from the mode buttons.
     /// </summary>
     private void ShowHighScoreLevelsMenu(List<BaseRunData> results, int gameMode)
     {
@@ -79,11 +78,11 @@ public class HighScoreMenu : Menu
 
         foreach (var level in levels)
         {
-            GameObject setPositionButton = Instantiate(nonScalingButton);
-            highScoreButtons.Add(setPositionButton);
-            setPositionButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = level.Key;
-            setPositionButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, level.Key, gameMode));
-            setPositionButton.transform.SetParent(highScoreMenuContent.transform, false);
+            GameObject levelButton = Instantiate(nonScalingButton);
+            highScoreButtons.Add(levelButton);
+            levelButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = level.Key;
+            levelButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreDiffsMenu(results, level.Key, gameMode));
+            levelButton.transform.SetParent(highScoreMenuContent.transform, false);
         }
     }
 
@@ -111,13 +110,13 @@ public class HighScoreMenu : Menu
         highScoreButtons = new List<GameObject>();
         foreach (var diff in groupedDiffs)
         {
-            GameObject setPositionButton = Instantiate(nonScalingButton);
-            highScoreButtons.Add(setPositionButton);
-            setPositionButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = diff.Key;
+            GameObject diffButton = Instantiate(nonScalingButton);
+            highScoreButtons.Add(diffButton);
+            diffButton.GetComponentsInChildren<TextMeshProUGUI>()[0].text = diff.Key;
             // The axis type is taken from the first run in the group, so runs sharing a
             // description are assumed to share the type.
-            setPositionButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreValuesMenu(results, level, gameMode, diff.First().AxisType));
-            setPositionButton.transform.SetParent(highScoreMenuContent.transform, false);
+            diffButton.GetComponent<Button>().onClick.AddListener(() => ShowHighScoreValuesMenu(results, level, gameMode, diff.First().AxisType));
+            diffButton.transform.SetParent(highScoreMenuContent.transform, false);
         }
     }
 
