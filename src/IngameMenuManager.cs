@@ -349,8 +349,8 @@ public class IngameMenuManager : MenuManager
     {
         if (hInput.GetButtonDown("ToggleSound"))
         {
-            AudioManager entry = AudioManager.Instance;
-            entry.PlayerMutedSound = !entry.PlayerMutedSound;
+            AudioManager audioManager = AudioManager.Instance;
+            audioManager.PlayerMutedSound = !audioManager.PlayerMutedSound;
         }
     }
 
@@ -375,7 +375,7 @@ public class IngameMenuManager : MenuManager
         gameManager = GameManager.Instance;
         transManager = GetComponent<TransitionManager>();
 
-        // The ## prefix is kept on the text as written.
-        backToMainMenuPauseButton.GetComponentInChildren<TextMeshProUGUI>().text = IsCampaign() ? "##pause_BackToCampaignMenu" : "##pause_BackToMenu"; // #tell unity XML-Parser to ignore
+        // The ## prefix marks a language key, so the label's TranslateText translates it in Start.
+        backToMainMenuPauseButton.GetComponentInChildren<TextMeshProUGUI>().text = IsCampaign() ? "##pause_BackToCampaignMenu" : "##pause_BackToMenu";
     }
 }
