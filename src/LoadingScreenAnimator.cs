@@ -39,7 +39,8 @@ public class LoadingScreenAnimator : MonoBehaviour
         else
         {
             delay = diff;
-            // About 60 steps per second of real time, independent of frame rate.
+            // One step each time the delay has run out, so at most about 60 steps per second of
+            // real time.
             rectTransform.Rotate(new Vector3(0, 0, randomOffset));
         }
     }

@@ -38,7 +38,7 @@ public class MainMenu : Menu
 
     private void OnDestroy()
     {
-        // To get endless loop for main menu song
+        // Stops the main menu song when the menu goes
         if (AudioManager.Instance != null)
         {
             AudioManager.Instance.StopSound("mainMenuMusic");
