@@ -62,70 +62,70 @@ public class MainMenuManager : MenuManager
         // Runs before the switch, so even an unknown menu type leaves the caller inactive on the
         // stack with nothing new shown.
         CloseAndSaveMenu(toBeClosedMenu);
-        GameObject gameObject = null;
+        GameObject newMenu = null;
         switch (menuToStart)
         {
             case MenuType.MainView:
                 // Every call makes a new instance. Opening the same screen twice gives two
                 // separate objects, and the old one stays on the stack.
-                gameObject = Instantiate(mainView, base.gameObject.transform);
+                newMenu = Instantiate(mainView, base.gameObject.transform);
                 break;
             case MenuType.SettingsView:
-                gameObject = Instantiate(settingsView, base.gameObject.transform);
+                newMenu = Instantiate(settingsView, base.gameObject.transform);
                 break;
             case MenuType.CreditsView:
-                gameObject = Instantiate(creditsView, base.gameObject.transform);
+                newMenu = Instantiate(creditsView, base.gameObject.transform);
                 break;
             case MenuType.DifficultySelectView:
-                gameObject = Instantiate(difficultySelectView, base.gameObject.transform);
+                newMenu = Instantiate(difficultySelectView, base.gameObject.transform);
                 break;
             case MenuType.LevelSelectView:
-                gameObject = Instantiate(levelSelectView, base.gameObject.transform);
+                newMenu = Instantiate(levelSelectView, base.gameObject.transform);
                 break;
             case MenuType.CampaignView:
-                gameObject = Instantiate(campaignView, base.gameObject.transform);
+                newMenu = Instantiate(campaignView, base.gameObject.transform);
                 break;
             case MenuType.ProfileView:
-                gameObject = Instantiate(profileView, base.gameObject.transform);
+                newMenu = Instantiate(profileView, base.gameObject.transform);
                 break;
             case MenuType.AddProfileView:
-                gameObject = Instantiate(addProfileView, base.gameObject.transform);
+                newMenu = Instantiate(addProfileView, base.gameObject.transform);
                 break;
             case MenuType.EditProfileView:
-                gameObject = Instantiate(editProfileView, base.gameObject.transform);
+                newMenu = Instantiate(editProfileView, base.gameObject.transform);
                 break;
             case MenuType.HighscoreView:
-                gameObject = Instantiate(highScoreView, base.gameObject.transform);
+                newMenu = Instantiate(highScoreView, base.gameObject.transform);
                 break;
             case MenuType.AudioSettingsView:
-                gameObject = Instantiate(audioSettingsView, base.gameObject.transform);
+                newMenu = Instantiate(audioSettingsView, base.gameObject.transform);
                 break;
             case MenuType.AboutView:
-                gameObject = Instantiate(aboutView, base.gameObject.transform);
+                newMenu = Instantiate(aboutView, base.gameObject.transform);
                 break;
             case MenuType.PracticeView:
-                gameObject = Instantiate(practiceView, base.gameObject.transform);
+                newMenu = Instantiate(practiceView, base.gameObject.transform);
                 break;
             case MenuType.ShowProfileScoresView:
-                gameObject = Instantiate(showProfileScoresView, base.gameObject.transform);
+                newMenu = Instantiate(showProfileScoresView, base.gameObject.transform);
                 break;
             case MenuType.LanguageSettingsView:
-                gameObject = Instantiate(languageSettingsView, base.gameObject.transform);
+                newMenu = Instantiate(languageSettingsView, base.gameObject.transform);
                 break;
             case MenuType.AchievementsView:
-                gameObject = Instantiate(achievementsView, base.gameObject.transform);
+                newMenu = Instantiate(achievementsView, base.gameObject.transform);
                 break;
             case MenuType.CheatSheetsView:
-                gameObject = Instantiate(cheatSheetsView, base.gameObject.transform);
+                newMenu = Instantiate(cheatSheetsView, base.gameObject.transform);
                 break;
             case MenuType.DisplaySettingsView:
-                gameObject = Instantiate(displaySettingsView, base.gameObject.transform);
+                newMenu = Instantiate(displaySettingsView, base.gameObject.transform);
                 break;
             case MenuType.ControlsSettingsView:
-                gameObject = Instantiate(controlsSettingsView, base.gameObject.transform);
+                newMenu = Instantiate(controlsSettingsView, base.gameObject.transform);
                 break;
             case MenuType.PermissionsSettingsView:
-                gameObject = Instantiate(permissionsSettingsView, base.gameObject.transform);
+                newMenu = Instantiate(permissionsSettingsView, base.gameObject.transform);
                 break;
             default:
                 return null;
@@ -133,8 +133,8 @@ public class MainMenuManager : MenuManager
 
         // Forces layout now so sizes from layout groups are right in the first frame the screen
         // shows.
-        LayoutRebuilder.ForceRebuildLayoutImmediate(gameObject.GetComponent<RectTransform>());
-        return gameObject;
+        LayoutRebuilder.ForceRebuildLayoutImmediate(newMenu.GetComponent<RectTransform>());
+        return newMenu;
     }
 
     private void Awake()
