@@ -76,7 +76,6 @@ public class PermissionsSettingsMenu : Menu
 
     public void OnCancel()
     {
-        Profile profile = PersistenceManager.Instance.CurrentProfile;
         // Discards unsaved toggle changes by reloading them from gameSettings.
         isDbSavingAllowedToggle.isOn = gameSettings.IsDbSavingAllowed;
         isDbSavingAllowedViaWifiOnlyToggle.isOn = gameSettings.IsDbSavingAllowedViaWifiOnly;
@@ -118,7 +117,7 @@ public class PermissionsSettingsMenu : Menu
             Destroy(buttons[0].gameObject);
             Destroy(buttons[1].gameObject);
 
-            ((TMPro.TMP_Text)buttons[2].GetComponentInChildren<TMPro.TextMeshProUGUI>()).text = LanguageHelper.GetText("settingsMenu_Save");
+            buttons[2].GetComponentInChildren<TMPro.TextMeshProUGUI>().text = LanguageHelper.GetText("settingsMenu_Save");
         }
     }
 }
