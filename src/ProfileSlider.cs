@@ -88,7 +88,7 @@ public class ProfileSlider : MonoBehaviour
     /// <summary>
     /// blocks slide, until animation is finished
     /// </summary>
-    private bool slideLock = true;
+    private bool canSlide = true;
 
     private bool previouslyInteractive = true;
 
@@ -167,8 +167,8 @@ public class ProfileSlider : MonoBehaviour
     /// <param name="directionFactor">positive number slides one profile to the left</param>
     public void SelectSlide(float directionFactor)
     {
-        // slideLock is true when a slide may begin; it is false while SlideAnim is running.
-        if (slideLock)
+        // canSlide is false while SlideAnim is running.
+        if (canSlide)
         {
             //move forward or backwards
             if (directionFactor == 0)
@@ -228,7 +228,7 @@ public class ProfileSlider : MonoBehaviour
     {
         // A slide cut short when the menu was hidden never ran to its end, where sliding is
         // unlocked.
-        slideLock = true;
+        canSlide = true;
         scrollComponent.enabled = true;
         UpdateProfiles();
     }
@@ -239,7 +239,7 @@ public class ProfileSlider : MonoBehaviour
     /// <param name="directionFactor">positive number slides one profile to the left</param>
     private void Slide(float directionFactor)
     {
-        slideLock = false;
+        canSlide = false;
         Vector3 oldPos = sliderAnchor.localPosition;
         Vector3 newPos = new Vector3(oldPos.x + (distanceBetweenElements * directionFactor), 0, 0);
         // The animation starts from where the drag left the content, keeping the jump back to x =
@@ -256,23 +256,23 @@ public class ProfileSlider : MonoBehaviour
     /// <returns></returns>
     private IEnumerator SlideAnim(Vector3 oldPos, Vector3 newPos)
     {
-        float iterator = 0;
+        float progress = 0;
         // The scroll rect is off during the animation so a drag cannot fight the lerp; the content
         // is reset to x = 0 so the drag offset does not trigger another slide.
         scrollComponent.enabled = false;
         transform.localPosition = new Vector3(0, transform.localPosition.y, transform.localPosition.z);
         // Progress advances by slideSpeed per frame, not by time; slideSpeed = 0.1 takes about 10
         // frames at any frame rate.
-        while (iterator < 1)
+        while (progress < 1)
         {
-            sliderAnchor.localPosition = Vector3.Lerp(oldPos, newPos, iterator);
-            iterator += slideSpeed;
+            sliderAnchor.localPosition = Vector3.Lerp(oldPos, newPos, progress);
+            progress += slideSpeed;
             yield return null;
         }
         // Ensures the end position is exact, because the loop can stop short of t = 1.
         sliderAnchor.localPosition = newPos;
         scrollComponent.enabled = true;
-        slideLock = true;
+        canSlide = true;
         // Gives focus back to the newly centred panel so controller input keeps working.
         EventSystem.current.SetSelectedGameObject(profilePanels[selectedProfileIndex]);
     }
