@@ -40,18 +40,18 @@ public class ShowAchievementsMenu : Menu
         UpdateAchievementsList(profile);
     }
 
-    public GameObject InstantiateAchievementById(int id, Transform instanceParent, Achievement achmnt = null)
+    public GameObject InstantiateAchievementById(int id, Transform instanceParent, Achievement achievement = null)
     {
-        if (achmnt == null)
+        if (achievement == null)
         {
             // Looks the achievement up by id when the caller has not passed one.
-            achmnt = achievements.Find(x => x.Id == id);
+            achievement = achievements.Find(x => x.Id == id);
         }
 
         var newObj = Instantiate(achievementPrefab, instanceParent);
         var outputs = newObj.GetComponentsInChildren<TextMeshProUGUI>();
 
-        if (achmnt.Type == AchievementType.CompletedCampaign)
+        if (achievement.Type == AchievementType.CompletedCampaign)
         {
             outputs[0].text = LanguageHelper.GetText("achievements_Completed_Campaign_Title");
             outputs[1].text = LanguageHelper.GetText("achievements_Completed_Campaign_Description");
@@ -61,16 +61,16 @@ public class ShowAchievementsMenu : Menu
             var titleKey = "achievements_Title";
             // A positive HighScore picks the score text; zero or negative picks the time text, and
             // the value is shown as an absolute number.
-            var descriptionKey = achmnt.HighScore > 0 ? "achievements_Description" : "achievements_Description_time";
+            var descriptionKey = achievement.HighScore > 0 ? "achievements_Description" : "achievements_Description_time";
             outputs[0].text = LanguageHelper.GetText(
                     titleKey,
-                    LanguageHelper.GetText($"practiceMenu_{achmnt.Type}Game"),
-                    LanguageHelper.GetText($"achievements_Rank_{(int)achmnt.Rank}"));
+                    LanguageHelper.GetText($"practiceMenu_{achievement.Type}Game"),
+                    LanguageHelper.GetText($"achievements_Rank_{(int)achievement.Rank}"));
 
             outputs[1].text = LanguageHelper.GetText(
                     descriptionKey,
-                    Mathf.Abs(achmnt.HighScore).ToString(),
-                    LanguageHelper.GetText($"practiceMenu_{achmnt.Type}Game"));
+                    Mathf.Abs(achievement.HighScore).ToString(),
+                    LanguageHelper.GetText($"practiceMenu_{achievement.Type}Game"));
         }
 
         return newObj;
