@@ -91,22 +91,22 @@ public class ShowGameOptionsMenu : MonoBehaviour
 
         // Neighbours above and below are repointed to the start button while open and back to this
         // button when closed, keeping the vertical chain unbroken.
-        Selectable setToNewStatus = button.navigation.selectOnUp;
+        Selectable neighbour = button.navigation.selectOnUp;
 
-        if (setToNewStatus != null)
+        if (neighbour != null)
         {
-            Navigation navigation = setToNewStatus.navigation;
+            Navigation navigation = neighbour.navigation;
             navigation.selectOnDown = newInteractableStatus ? button : startButton;
-            setToNewStatus.navigation = navigation;
+            neighbour.navigation = navigation;
         }
 
-        setToNewStatus = button.navigation.selectOnDown;
+        neighbour = button.navigation.selectOnDown;
 
-        if (setToNewStatus != null)
+        if (neighbour != null)
         {
-            Navigation navigation = setToNewStatus.navigation;
+            Navigation navigation = neighbour.navigation;
             navigation.selectOnUp = newInteractableStatus ? button : startButton;
-            setToNewStatus.navigation = navigation;
+            neighbour.navigation = navigation;
         }
     }
 
@@ -116,13 +116,13 @@ public class ShowGameOptionsMenu : MonoBehaviour
         {
             bool siblingsAreClosed = true;
 
-            foreach (Animator animator in animatorSiblings)
+            foreach (Animator siblingAnimator in animatorSiblings)
             {
-                float timeOfAnimation = animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                float timeOfAnimation = siblingAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
                 // Any state other than OpenGamePanel counts as animating, so a sibling in its
                 // close animation passes once it is 99% through.
-                bool isAnimating = !animator.GetCurrentAnimatorStateInfo(0).IsName("OpenGamePanel");
-                bool isClosed = animator.GetCurrentAnimatorStateInfo(0).IsName("GamePanelClosed");
+                bool isAnimating = !siblingAnimator.GetCurrentAnimatorStateInfo(0).IsName("OpenGamePanel");
+                bool isClosed = siblingAnimator.GetCurrentAnimatorStateInfo(0).IsName("GamePanelClosed");
                 siblingsAreClosed &= isClosed || (isAnimating && timeOfAnimation >= 0.99f);
             }
 
