@@ -84,7 +84,7 @@ namespace Host
         {
             IngameMenu.Build();
 
-            // The sound box holds the walled 30 x 30 area turned by -30 degrees (UfoGameManager.cs:260).
+            // The sound box holds the walled 30 x 30 area turned by -30 degrees (UfoGameManager.Update).
             GameObject reference = Go("Reference");
             reference.tag = "Reference";
             reference.transform.localScale = new Vector3(44, 10, 44);
