@@ -43,7 +43,7 @@ namespace Tests
             Host.Frames(2);
         }
 
-        /// <summary>First start with the given language: language, permissions and a first profile.</summary>
+        /// <summary>First start in the default language: language, permissions and a first profile.</summary>
         public static TestGame FirstStart(string profile = "Anna", string data = null, int seed = 1, bool development = false)
         {
             var game = new TestGame(data, seed, development);
