@@ -28,7 +28,7 @@ namespace Tests
             Engine.TakeAudio();
             game.Host.Wait(0.5f);
             float[] samples = Engine.TakeAudio();
-            Assert.True(samples.Length >= 48000);
+            Assert.True(samples.Length >= AudioSettings.outputSampleRate);
             return Math.Sqrt(samples.Average(s => (double)s * s));
         }
 
@@ -64,7 +64,7 @@ namespace Tests
             Assert.DoesNotContain(Engine.Errors, e => !e.StartsWith("Warning"));
             byte[] bytes = File.ReadAllBytes(wav);
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
-            Assert.True(bytes.Length > 44 + 48000 * 2 * 2 * 6);
+            Assert.True(bytes.Length > 44 + AudioSettings.outputSampleRate * 2 * 2 * 6);
             Assert.Contains(bytes.Skip(44), b => b != 0);
         }
 
