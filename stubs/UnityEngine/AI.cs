@@ -59,8 +59,8 @@ namespace UnityEngine.AI
                 MeshFilter mf = go.GetComponent<MeshFilter>();
                 if (mf != null && mf.sharedMesh != null && go.GetComponent<MeshRenderer>() != null)
                 {
-                    Bounds v = Collider.WorldBounds(go.transform, mf.sharedMesh.bounds);
-                    NavMesh.areas.Add((new Rect(v.min.x, v.min.z, v.size.x, v.size.z), v.max.y));
+                    Bounds bounds = Collider.WorldBounds(go.transform, mf.sharedMesh.bounds);
+                    NavMesh.areas.Add((new Rect(bounds.min.x, bounds.min.z, bounds.size.x, bounds.size.z), bounds.max.y));
                 }
             }
         }
