@@ -51,7 +51,7 @@ namespace UnityEngine.StandIn
         /// <summary>Objects made inside are prefabs and assets: no scene, no messages.</summary>
         public static T Asset<T>(Func<T> create)
         {
-            bool was = Runtime.CreatingAssets;
+            bool wasCreatingAssets = Runtime.CreatingAssets;
             Runtime.CreatingAssets = true;
             try
             {
@@ -59,7 +59,7 @@ namespace UnityEngine.StandIn
             }
             finally
             {
-                Runtime.CreatingAssets = was;
+                Runtime.CreatingAssets = wasCreatingAssets;
             }
         }
 
