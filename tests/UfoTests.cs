@@ -41,7 +41,7 @@ namespace Tests
             return done();
         }
 
-        private static float Flat(Vector3 a, Vector3 b) => Vector2.Distance(new Vector2(a.x, a.z), new Vector2(b.x, b.z));
+        private static float GroundDistance(Vector3 a, Vector3 b) => Vector2.Distance(new Vector2(a.x, a.z), new Vector2(b.x, b.z));
 
         private static string Screen(TestGame game) => game.Screen().Replace("\r", "");
 
@@ -58,15 +58,15 @@ namespace Tests
             Assert.Contains("Time\n120.0", Screen(game));
 
             GameObject[] humans = GameObject.FindGameObjectsWithTag("Human");
-            GameObject wrong = humans.Where(h => h != wanted && Flat(h.transform.position, wanted.transform.position) > 4)
-                .OrderByDescending(h => humans.Where(o => o != h).Min(o => Flat(o.transform.position, h.transform.position))).First();
+            GameObject wrong = humans.Where(h => h != wanted && GroundDistance(h.transform.position, wanted.transform.position) > 4)
+                .OrderByDescending(h => humans.Where(o => o != h).Min(o => GroundDistance(o.transform.position, h.transform.position))).First();
             Assert.True(Fly(game, () => wrong.transform.position, () => !wrong));
             string screen = Screen(game);
             Assert.Contains("Wrong human!", screen);
             Assert.Contains("Caught\n0", screen);
             Assert.Equal("WrongHuman", GameObject.Find("UfoMesh").GetComponent<MeshRenderer>().materials[1].name);
 
-            Assert.True(Fly(game, () => wanted.transform.position, () => Flat(GameObject.Find("GroundPoint").transform.position, wanted.transform.position) < 2));
+            Assert.True(Fly(game, () => wanted.transform.position, () => GroundDistance(GameObject.Find("GroundPoint").transform.position, wanted.transform.position) < 2));
             Assert.Contains("Distance\nClose!", Screen(game));
             Assert.True(Fly(game, () => wanted.transform.position, () => !ReferenceEquals(manager.WantedHuman, wanted)));
             screen = Screen(game);
@@ -107,7 +107,7 @@ namespace Tests
             Start(game, new UfoRunData { IsAdaptivityEnabled = true });
             Vector3 player = GameObject.FindGameObjectWithTag("Player").transform.position;
             var pairs = ((UfoStage2D)VallelioAdaptivityManager.Instance.CurrentItem(AbilityType.Ufo).Stage).Items.GroupBy(h => h.HideDistanceTextThreshold).SelectMany(g => g.SelectMany(a => g.Select(b => (near: a, far: b))))
-                .Where(p => Flat(p.far.Reference.position, player) > Flat(p.near.Reference.position, player) + 2).ToList();
+                .Where(p => GroundDistance(p.far.Reference.position, player) > GroundDistance(p.near.Reference.position, player) + 2).ToList();
             Assert.NotEmpty(pairs);
             Assert.All(pairs, p => Assert.True(p.near.Difficulty > p.far.Difficulty));
         }
